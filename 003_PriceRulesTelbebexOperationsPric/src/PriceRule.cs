@@ -1,0 +1,239 @@
+using System;
+using Microsoft.VisualBasic;
+
+namespace PriceRules.Telbebex.Operations.PriceRules
+{
+	public class PriceRule
+	{
+		#region myTypes
+		public enum TermType : int
+		{
+			Partner = 0,
+			PartnerGroup,
+			Object,
+			ObjectGroup,
+			User,
+			UserGroup,
+			Good,
+			GoodGroup
+		}
+		#endregion
+		private TermsCollectionClass m_terms;
+		private string m_actionString;
+		private string m_caption;
+		private bool m_enabled;
+		private int m_priority;
+
+		#region myProps
+		public TermsCollectionClass Terms
+		{
+			get
+			{
+				return m_terms;
+			}
+			set
+			{
+				m_terms = value;
+			}
+		}
+
+		public string ActionString
+		{
+			get
+			{
+				return m_actionString;
+			}
+			set
+			{
+				m_actionString = value;
+			}
+		}
+
+		public string Caption
+		{
+			get
+			{
+				return m_caption;
+			}
+			set
+			{
+				m_caption = value;
+			}
+		}
+
+		public bool Enabled
+		{
+			get
+			{
+				return m_enabled;
+			}
+			set
+			{
+				m_enabled = value;
+			}
+		}
+
+		public int Priority
+		{
+			get
+			{
+				return m_priority;
+			}
+			set
+			{
+				m_priority = value;
+			}
+		}
+		#endregion
+
+		public PriceRule()
+		{
+			// By default empty rule
+			m_terms = new TermsCollectionClass();
+			m_actionString = "";
+		}
+
+		public PriceRule(TRuleStructure ruleX):this()
+		{
+			int iStartOpBracket = default(int);
+			int iEndOpBracket = default(int);
+			int iCounter = 2;
+			string sTerm = "";
+			int iMidPoint = ruleX.Script.ToLower().IndexOf("then");
+
+			while (iCounter < iMidPoint)
+			{
+                iStartOpBracket = ruleX.Script.IndexOf("(", iCounter, iMidPoint - iCounter);
+                iEndOpBracket = ruleX.Script.IndexOf(")", iCounter, iMidPoint - iCounter);
+
+				if (iStartOpBracket > -1 && iEndOpBracket > -1 && iEndOpBracket > iStartOpBracket)
+				{
+                    sTerm = ruleX.Script.Substring(iStartOpBracket + 1, iEndOpBracket - iStartOpBracket - 1);
+					iCounter = iEndOpBracket + 1;
+                    TPriceRuleTerm termX;
+					if (sTerm.Trim().ToLower().StartsWith("not"))
+					{
+						termX.Logic = false;
+						termX.Term = sTerm.Trim().ToLower().Substring(3).Trim();
+					}
+					else
+					{
+						termX.Logic = true;
+						termX.Term = sTerm.Trim().ToLower();
+					}
+					Terms.TermsCollection.Add(termX, null, null, null);
+				}
+				else
+				{
+					iCounter = iMidPoint;
+				}
+			}
+
+			Enabled = ruleX.Active;
+			Caption = ruleX.Name;
+			ActionString = ruleX.Script.Substring(iMidPoint + 4).Trim();
+		}
+
+		public string RuleScript()
+		{
+			string _ret = "IF ";
+			TPriceRuleTerm termX = default(TPriceRuleTerm);
+
+			foreach (object bc_Item in (System.Collections.IEnumerable)m_terms.TermsCollection)
+			{
+                TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
+				termX = argTDest;
+				if (_ret.Length > 4)
+				{
+					_ret += " AND ";
+				}
+				if (termX.Logic)
+				{
+					_ret += "(" + termX.Term + ")";
+				}
+				else
+				{
+					_ret += "(NOT " + termX.Term + ")";
+				}
+			}
+			_ret += " THEN " + m_actionString;
+
+			return _ret;
+		}
+
+		public bool EvaluateScript(string sScript)
+		{
+			bool bSucc = true;
+			return bSucc;
+		}
+
+		public TRuleStructure GetRule()
+		{
+			TRuleStructure result;
+
+			result.Script = RuleScript();
+			result.Name = m_caption;
+			result.Active = m_enabled;
+			result.Priority = m_priority;
+
+			return result;
+		}
+
+		public TRuleStructure GetRuleStructure()
+		{
+			TRuleStructure result = new TRuleStructure();
+
+			result.Name = this.Caption;
+			result.Active = this.Enabled;
+			result.Priority = this.Priority;
+			result.Script = this.RuleScript();
+
+			return result;
+		}
+
+		/// <returns>True if the rule can be active in the specified operation</returns>
+		/// <remarks>This function returns True also if the rule has no Operation term as well</remarks>
+		public bool ActiveinOperation(TOperType operType)
+		{
+			bool result = true;
+			string[] s = default(string[]);
+
+			if (this.m_terms.HasTerm("operation"))
+			{
+				Microsoft.VisualBasic.Collection c;
+				TPriceRuleTerm tx;
+				bool res = false;
+				string y;
+
+				s = new string[]{""};
+				res = false;
+				c = this.m_terms.FindTerms("operation");
+				foreach (object bc_Item in c)
+				{
+					TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
+					tx = argTDest;
+					if (tx.Term.IndexOf("=") != -1)
+					{
+						s = tx.Term.Substring(tx.Term.IndexOf("=") + 1).Split(',');
+
+						foreach (var i in s)
+						{
+							y = i;
+							if (checked((byte)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(y)) == (byte)operType)
+							{
+								res = true;
+								break;
+							}
+						}
+						if (!tx.Logic)
+						{
+							res = ! res;
+						}
+					}
+				}
+				result = res;
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace PriceRules.Telbebex.Operations.PriceRules
+{
+	public struct TRuleStructure
+	{
+		public string Name;
+		public string Script;
+		public bool Active;
+		public int Priority;
+	}
+}
