@@ -57,7 +57,7 @@ namespace TorveLin
             get { return pReflectionCacheSize; }
             set
             {
-                if (pReflectionCacheSize < 1)
+                if (value < 1)
                 {
                     throw new ArgumentOutOfRangeException("The size of the Reflection cache must be " +
                                                           "at least one.  A value of at least 200 is " +
