@@ -15,7 +15,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		private Collection m_results;
 		private Calculator m_calculator;
 		bool m_bAffected;
-		private System.Collections.Generic.Dictionary<string, double> m_dictDescriptionVariables;
+		private System.Collections.Generic.SortedDictionary<string, double> m_dictDescriptionVariables;
 
 		public PRInterpretator()
 		{
@@ -326,12 +326,14 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				bGoodResult = false;
 				foreach (TRowData rowX in m_parameter.Goods)
 				{
-					if ((rowX.GoodID == iGood) == ruleTermX.Logic)
+					if (rowX.GoodID == iGood)
 					{
 						bGoodResult = true;
 						break;
 					}
 				}
+
+				bGoodResult = !(bGoodResult ^ ruleTermX.Logic);
 
 				bResult &= bGoodResult;
 			}
@@ -447,17 +449,17 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 				if (string.Compare(tempLoopVar_sSign, "<", false) == 0)
 				{
-					if (!(Param <= dRightVar ^ ruleTermX.Logic))
+					if (Param <= dRightVar ^ ruleTermX.Logic)
 						return false;
 				}
 				else if (string.Compare(tempLoopVar_sSign, ">", false) == 0)
 				{
-					if (!(Param >= dRightVar ^ ruleTermX.Logic))
+					if (Param >= dRightVar ^ ruleTermX.Logic)
 						return false;
 				}
 				else if (string.Compare(tempLoopVar_sSign, "=", false) == 0)
 				{
-					if (!(Param == dRightVar ^ ruleTermX.Logic))
+					if (Param == dRightVar ^ ruleTermX.Logic)
 						return false;
 				}
 				else
@@ -624,17 +626,17 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 				if (string.Compare(tempLoopVar_sSign, "<", false) == 0)
 				{
-					if (!(DateTime.Compare(Param, dRightDatePart) <= 0 ^ ruleTermX.Logic))
+					if (DateTime.Compare(Param, dRightDatePart) <= 0 ^ ruleTermX.Logic)
 						return false;
 				}
 				else if (string.Compare(tempLoopVar_sSign, ">", false) == 0)
 				{
-					if (!(DateTime.Compare(Param, dRightDatePart) >= 0 ^ ruleTermX.Logic))
+					if (DateTime.Compare(Param, dRightDatePart) >= 0 ^ ruleTermX.Logic)
 						return false;
 				}
 				else if (string.Compare(tempLoopVar_sSign, "=", false) == 0)
 				{
-					if (!(DateTime.Compare(Param, dRightDatePart) == 0 ^ ruleTermX.Logic))
+					if (DateTime.Compare(Param, dRightDatePart) == 0 ^ ruleTermX.Logic)
 						return false;
 				}
 				else
@@ -719,7 +721,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		private void InitDescriptionVariables()
 		{
 			TRowData rowX;
-			m_dictDescriptionVariables = new System.Collections.Generic.Dictionary<string, double>();
+			m_dictDescriptionVariables = new System.Collections.Generic.SortedDictionary<string, double>(new DescriptionVariablesComparer());
 			{
 				var withBlock = m_dictDescriptionVariables;
 				withBlock.Clear();
@@ -774,9 +776,6 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 			//get global variables values
 			var withBlock = m_dictDescriptionVariables;
 			withBlock["varGlobalRows"] = m_parameter.Goods.Count;
-			withBlock["varGlobalQuantity"] = 0d;
-			withBlock["varGlobalSum"] = 0d;
-			withBlock["varGlobalPriceSum"] = 0d;
 			withBlock["varAffectedRows"] = 0d;
 			withBlock["varAffectedQuantity"] = 0d;
 			withBlock["varAffectedSum"] = 0d;

@@ -131,6 +131,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 			Enabled = ruleX.Active;
 			Caption = ruleX.Name;
+			Priority = ruleX.Priority;
 			ActionString = ruleX.Script.Substring(iMidPoint + 4).Trim();
 		}
 
