@@ -92,9 +92,7 @@ namespace TorveLin.Gps.Nmea
                 {
                     this.pFixQuality = FixQuality.NoFix;
                 }
-                // An empty satellite word makes int.Parse throw, which rejects the whole sentence
-                // through the catch below.
-                if ((this.WordCount > 8))
+                if (((this.WordCount > 8) && (this.Words[8].Length > 0)))
                 {
                     this.pFixedSatelliteCount = int.Parse(this.Words[8], NmeaSentence.NmeaCultureInfo);
                 }
@@ -113,8 +111,8 @@ namespace TorveLin.Gps.Nmea
                 }
                 if (((this.WordCount > 10) && (this.Words[10].Length > 0)))
                 {
-                    // The value is read as meters and then converted to the local unit type.
-                    this.pAltitudeAboveEllipsoid = (new Distance(double.Parse(this.Words[10], NmeaSentence.NmeaCultureInfo), DistanceUnit.Meters).ToLocalUnitType());
+                    // The word is "EHT" followed by the meters, converted to the local unit type.
+                    this.pAltitudeAboveEllipsoid = (new Distance(double.Parse(this.Words[10].Substring(3), NmeaSentence.NmeaCultureInfo), DistanceUnit.Meters).ToLocalUnitType());
                 }
                 else
                 {
@@ -159,12 +157,14 @@ namespace TorveLin.Gps.Nmea
             this.pAltitudeAboveEllipsoid = altitudeAboveEllipsoid;
             System.Text.StringBuilder builder1 = new System.Text.StringBuilder();
             builder1.Append("$GPGGK,");
-            // Only the time of day is written, as hhmmss.sss with zero padding.
+            // The time of day is written as hhmmss.sss with zero padding, then the date as mmddyy.
             builder1.Append(this.UtcDateTime.Hour.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
             builder1.Append(this.UtcDateTime.Minute.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
             builder1.Append(this.UtcDateTime.Second.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
             builder1.Append(".");
             builder1.Append(this.UtcDateTime.Millisecond.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(3, '0'));
+            builder1.Append(",");
+            builder1.Append(this.UtcDateTime.ToString("MMddyy", NmeaSentence.NmeaCultureInfo));
             builder1.Append(",");
             // This writes degrees, then minutes with MaximumPrecisionDigits decimals (four by
             // default). The sign is stripped because the hemisphere goes in the next word.

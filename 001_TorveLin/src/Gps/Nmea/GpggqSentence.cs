@@ -150,7 +150,7 @@ namespace TorveLin.Gps.Nmea
 				if(WordCount > 10 && Words[10].Length > 0)
 				{
 					// GPGGQ: ...,9822.4,M,...
-					pAltitude = new Distance(double.Parse(Words[10], NmeaCultureInfo), DistanceUnit.Metre).ToLocalUnitType();
+					pAltitude = new Distance(double.Parse(Words[10], NmeaCultureInfo), DistanceUnit.Meters).ToLocalUnitType();
 				}
 				else
 				{
@@ -208,6 +208,8 @@ namespace TorveLin.Gps.Nmea
 			values.Append(UtcDateTime.Second.ToString(NmeaCultureInfo).PadLeft(2, '0'));
 			values.Append(".");
 			values.Append(UtcDateTime.Millisecond.ToString(NmeaCultureInfo).PadLeft(3, '0'));
+			values.Append(",");
+			values.Append(UtcDateTime.ToString("MMddyy", NmeaCultureInfo));
 			values.Append(",");
 			// With MaximumPrecisionDigits at 4 the format is "hhmm.mmmm". The sign is stripped
 			// because the hemisphere letter follows as its own field.

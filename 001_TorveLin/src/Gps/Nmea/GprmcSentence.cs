@@ -256,7 +256,9 @@ namespace TorveLin.Gps.Nmea
             sb.Append( UtcDateTime.Year.ToString( NmeaSentence.NmeaCultureInfo ).PadLeft( 4, '0' ).Substring( 2, 2 ) );
             sb.Append( "," );
             
-            sb.Append( MagneticVariation.ToString( "d.d", NmeaSentence.NmeaCultureInfo ) );
+            sb.Append( MagneticVariation.ToString( "d.d", NmeaSentence.NmeaCultureInfo ).Replace( "-", "" ) );
+            sb.Append( "," );
+            sb.Append( MagneticVariation.ToString( "i" ) );
 
             SetSentence( sb.ToString() );
             SetChecksum();

@@ -1,0 +1,4 @@
+namespace TorveLin
+{
+    public delegate void PositionEventHandler(object sender, PositionEventArgs e);
+}

@@ -1,0 +1,12 @@
+namespace TorveLin
+{
+    /// <summary>
+    /// The units a Speed can be measured in.
+    /// </summary>
+    public enum SpeedUnit
+    {
+        Knots,
+        MilesPerHour,
+        KilometersPerHour
+    }
+}
