@@ -119,6 +119,7 @@ namespace TorveLin.IO
 
                 switch (Platform.HostPlatformID)
                 {
+                    case HostPlatformID.Desktop:
                     case HostPlatformID.PocketPC:
                         DetectionThread = new Thread(new ThreadStart(this.DetectThreadProc));
                         break;

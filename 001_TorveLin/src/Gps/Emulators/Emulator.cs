@@ -1015,14 +1015,13 @@ namespace TorveLin.Gps.Emulators
         public void RandomizeRoute()
         {
             PositionCollection routes = new PositionCollection(20);
-            Position position = (CurrentPosition.IsEmpty) ? Position.Random(pRouteBoundary) : ((CurrentPosition.IsWithin(pRouteBoundary) == false) ? pRouteBoundary.Center : CurrentPosition);
-            position = CurrentPosition;
+            Position position = (CurrentPosition.IsEmpty) ? TorveLin.Position.Random(pRouteBoundary) : ((CurrentPosition.IsWithin(pRouteBoundary) == false) ? pRouteBoundary.Center : CurrentPosition);
             // Generate a route of 50 points, each one a number of random 200 meter steps from the last
             for (int i = 0; i < 50; i++)
             {
                 for (int j = 0; j < 50; j++)
                 {
-                    position = position.TranslateTo(Azimuth.Random(), new Distance(200, DistanceUnit.Meter));
+                    position = position.TranslateTo(Azimuth.Random(), new Distance(200, DistanceUnit.Meters));
                     if (pRouteBoundary.IsOverlapping(position))
                         break; // stop as soon as the position lies within the boundary
                 }

@@ -75,7 +75,7 @@ namespace TorveLin.Gps.Emulators
                 if (DateTime.Now.Subtract(pGprmcLastSent).TotalMilliseconds > pGprmcInterval.TotalMilliseconds)
                 {
                     GprmcSentence rmcSentence = new GprmcSentence(this.UtcDateTime, this.IsFixed, this.CurrentPosition, this.Speed, this.Bearing, this.MagneticVariation);
-                    this.WriteToClient(rmcSentence.ToString());
+                    this.WriteLineToClient(rmcSentence.ToString());
                     pGprmcLastSent = DateTime.Now;
                 }
             }
@@ -93,7 +93,7 @@ namespace TorveLin.Gps.Emulators
                 if (DateTime.Now.Subtract(pGpggaLastSent).TotalMilliseconds > pGpggaInterval.TotalMilliseconds)
                 {
                     GpggaSentence ggaSentence = new GpggaSentence(this.UtcDateTime, this.CurrentPosition, this.FixQuality, this.Satellites.FixedSatellites.Count, this.HorizontalDilutionOfPrecision, this.Altitude, Distance.Empty, this.DifferentialGps.Age, this.DifferentialGps.StationId);
-                    this.WriteToClient(ggaSentence.ToString());
+                    this.WriteLineToClient(ggaSentence.ToString());
                     pGpggaLastSent = DateTime.Now;
                 }
             }
@@ -105,7 +105,7 @@ namespace TorveLin.Gps.Emulators
                 if (DateTime.Now.Subtract(pGpgsaLastSent).TotalMilliseconds > pGpgsaInterval.TotalMilliseconds)
                 {
                     GpgsaSentence gsaSentence = new GpgsaSentence(this.FixMode, this.FixMethod, this.Satellites.FixedSatellites, this.MeanDilutionOfPrecision, this.HorizontalDilutionOfPrecision, this.VerticalDilutionOfPrecision);
-                    this.WriteToClient(gsaSentence.ToString());
+                    this.WriteLineToClient(gsaSentence.ToString());
                     pGpgsaLastSent = DateTime.Now;
                 }
             }
@@ -117,7 +117,7 @@ namespace TorveLin.Gps.Emulators
                 {
                     foreach (GpgsvSentence gsvSentence in GpgsvSentence.FromSatellites(this.Satellites))
                     {
-                        this.WriteToClient(gsvSentence.ToString());
+                        this.WriteLineToClient(gsvSentence.ToString());
                     }
                     pGpgsvLastSent = DateTime.Now;
                 }
@@ -129,7 +129,7 @@ namespace TorveLin.Gps.Emulators
                 if (DateTime.Now.Subtract(pGpgllLastSent).TotalMilliseconds > pGpgllInterval.TotalMilliseconds)
                 {
                     GpgllSentence gllSentence = new GpgllSentence(this.CurrentPosition, this.UtcDateTime, this.IsFixed);
-                    this.WriteToClient(gllSentence.ToString());
+                    this.WriteLineToClient(gllSentence.ToString());
                     pGpgllLastSent = DateTime.Now;
                 }
             }
