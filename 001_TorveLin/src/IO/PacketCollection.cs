@@ -54,10 +54,9 @@ namespace TorveLin.IO
         /// <param name="collection">The contents of the new collection.</param>
         internal PacketCollection( PacketCollection collection )
         {
-            // The items of collection are copied into a new list, and only the copy is
-            // synchronized. Later changes to collection are not seen here, and a null collection
-            // throws.
-            pItems = ArrayList.Synchronized( new ArrayList( collection ) );
+            // The wrapper shares the list of collection, so later changes to collection are seen
+            // here, and a null collection throws.
+            pItems = ArrayList.Synchronized( collection.pItems );
         }
 
         #endregion
@@ -76,7 +75,8 @@ namespace TorveLin.IO
         /// </remarks>
         public static PacketCollection Synchronized( PacketCollection collection )
         {
-            // This returns a snapshot. The collection passed in is not itself made synchronized.
+            // The wrapper shares the collection's list. The collection itself is not made
+            // synchronized.
             return new PacketCollection( collection );
         }
         

@@ -5,6 +5,7 @@ using System.IO;
 using System.Globalization;
 
 using Microsoft.Win32;
+using Microsoft.Win32.SafeHandles;
 using TorveLin.Gps;
 using TorveLin.Gps.Nmea;
 using TorveLin.IO.Serial;
@@ -198,7 +199,7 @@ namespace TorveLin.IO
 
                 try
                 {
-                    driver = NativeMethods.CreateFile("GPD0:", SerialMode.GenericRead,
+                    driver = Serial.NativeMethods.CreateFile("GPD0:", SerialMode.GenericRead,
                         SerialShareMode.Read | SerialShareMode.Write, IntPtr.Zero,
                         SerialCreationDisposition.OpenExisting, SerialFileAttributes.Normal, IntPtr.Zero);
 

@@ -112,7 +112,7 @@ namespace TorveLin.IO
             }
             set
             {
-                if ((this.pBufferSize < 1))
+                if ((value < 1))
                 {
                     throw new ArgumentOutOfRangeException("value", "The SharedReadStream buffer size cannot be below a value of one.  A value of 1024 is recommended to take advantage of read-buffering and reduced CPU usage.");
                 }
