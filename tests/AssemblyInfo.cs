@@ -1,0 +1,4 @@
+using Xunit;
+
+// The GPS tests share static settings (Devices, NmeaStream.DefaultReadTimeout): run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
