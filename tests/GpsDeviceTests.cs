@@ -87,7 +87,8 @@ namespace TorveLin.Tests
             Position next = emulator.Route[1];
             Assert.False(start.Equals(emulator.CurrentPosition, 1.0));
             Assert.True(emulator.CurrentPosition.Equals(next, 200.0));
-            Assert.Equal(emulator.CurrentPosition.BearingTo(next).DecimalDegrees, emulator.Bearing.DecimalDegrees, 0);
+            double turn = emulator.CurrentPosition.BearingTo(next).DecimalDegrees - emulator.Bearing.DecimalDegrees;
+            Assert.True(Math.Abs((turn + 540) % 360 - 180) < 1, "heading " + turn + " degrees off the next route point");
 
             emulator.Close();
             Assert.False(emulator.IsOpen);

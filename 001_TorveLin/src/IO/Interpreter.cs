@@ -46,7 +46,6 @@ namespace TorveLin.IO
         public void DisposeWithoutClosingStream()
         {
             pBaseStream = null;
-            GC.SuppressFinalize(this);
         }
     }
 }
