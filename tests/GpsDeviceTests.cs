@@ -43,7 +43,6 @@ namespace TorveLin.Tests
         {
             device.DetectProtocol();
             device.WaitForProtocolDetection();
-            WaitFor(() => !device.IsDetectionInProgress);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using TorveLin.Gps.Emulators;
 using TorveLin.Gps.Nmea;
 using TorveLin.IO;
@@ -30,9 +29,6 @@ namespace GpsDemo
             Console.WriteLine("Detecting the protocol of {0}...", device);
             device.DetectProtocol();
             device.WaitForProtocolDetection();
-            // The device reports itself a GPS device a moment before detection has finished.
-            while (device.IsDetectionInProgress)
-                Thread.Sleep(10);
             Console.WriteLine("IsGpsDevice: {0}, Protocol: {1}", device.IsGpsDevice, device.Protocol);
             if (!device.IsGpsDevice)
                 return;

@@ -300,7 +300,7 @@ namespace TorveLin.IO
 
         public void WaitForProtocolDetection()
         {
-            while (pIsDetectionInProgress && !pIsGpsDevice)
+            while (pIsDetectionInProgress)
             {
                 Thread.Sleep(100);
                 Thread.Sleep(0); // Give ample and immediate time to all threads
