@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using TorveLin;
 using TorveLin.Gps;
@@ -94,6 +95,21 @@ namespace TorveLin.Tests
 
         [Fact]
         public void ComposedSentencesReadBack()
+        {
+            // Composers write NMEA's decimal point whatever the current culture's separator.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ComposeAndReadBack();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        private static void ComposeAndReadBack()
         {
             DateTime utc = new DateTime(2026, 12, 18, 9, 5, 3, 70, DateTimeKind.Utc);
             Position position = At(-33.8688197, 151.2092955);

@@ -81,11 +81,6 @@ namespace TorveLin
             return units == DistanceUnit.Foot ? ToFeet() : ToMeters();
         }
 
-        public string ToString(string format)
-        {
-            return ToString(format, CultureInfo.CurrentCulture);
-        }
-
         /// <summary>
         /// "v.v" gives the value in its unit with as many decimals as v's after the point.
         /// </summary>

@@ -209,7 +209,7 @@ namespace TorveLin.Gps.Nmea
             builder1.Append("EHT");
             // Altitude is always written in meters, whatever unit it was given in, and is followed
             // by the unit word M.
-            builder1.Append(this.AltitudeAboveEllipsoid.ToMeters().ToString("v.v"));
+            builder1.Append(this.AltitudeAboveEllipsoid.ToMeters().ToString("v.v", NmeaSentence.NmeaCultureInfo));
             builder1.Append(",M");
             this.SetSentence(builder1.ToString());
             this.SetChecksum();
