@@ -140,6 +140,7 @@ namespace TorveLin.Tests
             Assert.Equal(FixQuality.NavigationFixNoRealtimePosition, ggqBack.FixQuality);
             Assert.Equal(2.5, ggqBack.MeanDilutionOfPrecision.Value);
             Assert.Equal(40.3, ggqBack.Altitude.ToMeters().Value, 6);
+            Assert.Equal(ggqBack.Altitude.ToString() + " " + rmcBack.Speed.ToString(), string.Format("{0} {1}", ggqBack.Altitude, rmcBack.Speed));
         }
 
         [Fact]

@@ -86,6 +86,8 @@ namespace TorveLin
         /// </summary>
         public string ToString(string format, IFormatProvider formatProvider)
         {
+            if (string.IsNullOrEmpty(format))
+                return ToString("v.v", formatProvider) + (pUnits == DistanceUnit.Foot ? " ft" : " m");
             return pValue.ToString(format.Replace('v', '0'), formatProvider);
         }
 
