@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using PriceRules.Telbebex.Operations.PriceRules;
 using Xunit;
@@ -77,6 +78,7 @@ namespace TorveLin.Tests
             Assert.Equal(10, Good(large, 1).Discount);
 
             Assert.Equal(0, Good(Run(150, Rule("le", 1, "IF (documentsum<=100) THEN discount=10")), 0).Discount);
+            Assert.Equal(1, Good(Run(40, Rule("not3", 1, "IF (NOT operation=3) THEN price=1")), 0).Price);
         }
 
         [Fact]
@@ -152,7 +154,7 @@ namespace TorveLin.Tests
         }
 
         [Fact]
-        public void AWrongActionIsReportedAsARuleError()
+        public void AWrongActionIsARuleErrorAndABareExitIsNot()
         {
             // The interpreter shows a MessageBox on this path: close it as soon as it opens.
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -166,9 +168,12 @@ namespace TorveLin.Tests
             };
             closer.Start();
             PRInterpretator interpreter = Run(40, Rule("bad", 1, "IF (good=5) THEN colour=1"));
+            PRInterpretator exit = Run(40, Rule("exit", 1, "IF (good=5) THEN exit"), Rule("late", 2, "IF (good=5) THEN price=99"));
             closer.Stop();
             Assert.Equal(PRInterpretator.Result.PriceRuleError, Result(interpreter, 0).RuleResult);
             Assert.Equal("Syntax error", Result(interpreter, 0).Message);
+            Assert.Equal(1, exit.Results.Count);
+            Assert.Equal(PRInterpretator.Result.ExitRules, Result(exit, 0).RuleResult);
         }
 
         [Fact]
@@ -187,6 +192,7 @@ namespace TorveLin.Tests
             Assert.False(rule.ActiveinOperation(TOperType.Delivery));
             Assert.True(new PriceRule(Rule("x", 1, "IF (good=1) THEN price=1")).ActiveinOperation(TOperType.Delivery));
             Assert.True(new PriceRule(Rule("x", 1, "IF (NOT operation=2) THEN price=1")).ActiveinOperation(TOperType.Delivery));
+            Assert.True(new PriceRule(Rule("x", 1, "IF (operation=2,3) AND (NOT operation=4) THEN price=1")).ActiveinOperation(TOperType.Sale));
         }
 
         [Fact]
@@ -207,6 +213,10 @@ namespace TorveLin.Tests
             Assert.True(terms.HasTerm("goodgroup"));
             Assert.False(terms.DeleteTerm("user", true));
             Assert.False(new TermsCollectionClass().HasGlobalTerms());
+
+            TermsCollectionClass sums = new PriceRule(Rule("s", 1, "IF (good=5) AND (goodqttysum>=2) THEN price=1")).Terms;
+            Assert.True(sums.DeleteTerm("good", true));
+            Assert.True(sums.HasTerm("goodqttysum"));
         }
 
         [Fact]
@@ -221,10 +231,13 @@ namespace TorveLin.Tests
             Assert.Equal(1, calculator.CalcString("7%3"));
             Assert.Equal(6, calculator.CalcString("3!"));
             Assert.Equal(-1, calculator.CalcString("2-3"));
+            Assert.Equal(7, calculator.CalcString("10-7%4"));
+            Assert.Equal(12, calculator.CalcString("9+7\\2"));
             Assert.Equal(0, calculator.CalcString("5/0"));
             Assert.Equal(string.Empty, calculator.CalculationError);
             Assert.ThrowsAny<Exception>(() => calculator.CalcString("2)+(3"));
             Assert.Equal("The expression is missing a parenthesis", calculator.CalculationError);
+            Assert.True(Task.Run(() => Assert.ThrowsAny<Exception>(() => new Calculator().CalcString("(1+2"))).Wait(5000));
         }
 
         [Fact]

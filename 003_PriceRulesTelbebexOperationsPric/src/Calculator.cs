@@ -40,6 +40,10 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				i = 1;
 
 				while (Strings.InStr (expr, "(", CompareMethod.Binary) != 0) {
+					if (i > Strings.Len (expr)) {
+						m_calculationError = "The expression is missing a parenthesis";
+						throw new Exception ();
+					}
 					prevExpr = Strings.Mid (expr, i, 1);
 					if (prevExpr == "(")
 						startpos = i;
@@ -93,21 +97,21 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 							if (location != 0)
 								prevExpr = solveFor ("*", expr);
 							else {
-								location = Strings.InStr (expr, "+", CompareMethod.Binary);
+								location = Strings.InStr (expr, @"\", CompareMethod.Binary);
 								if (location != 0)
-									prevExpr = solveFor ("+", expr);
+									prevExpr = solveFor (@"\", expr);
 								else {
-									location = Strings.InStr (expr, "-", CompareMethod.Binary);
+									location = Strings.InStr (expr, "%", CompareMethod.Binary);
 									if (location != 0)
-										prevExpr = solveFor ("-", expr);
+										prevExpr = solveFor ("%", expr);
 									else {
-										location = Strings.InStr (expr, @"\", CompareMethod.Binary);
+										location = Strings.InStr (expr, "+", CompareMethod.Binary);
 										if (location != 0)
-											prevExpr = solveFor (@"\", expr);
+											prevExpr = solveFor ("+", expr);
 										else {
-											location = Strings.InStr (expr, "%", CompareMethod.Binary);
+											location = Strings.InStr (expr, "-", CompareMethod.Binary);
 											if (location != 0)
-												prevExpr = solveFor ("%", expr);
+												prevExpr = solveFor ("-", expr);
 										}
 									}
 								}

@@ -567,6 +567,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 			string sOperation;
 			foreach (TPriceRuleTerm ruleTermX in colTerms)
 			{
+				bool bFound = false;
 				iOperPosition = ruleTermX.Term.IndexOf("=") + 1;
 				if (iOperPosition > 0)
 				{
@@ -579,12 +580,15 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 					{
 						sOperation = term;
 						if ((byte)m_parameter.OperType == checked((byte)Conversions.ToInteger(sOperation)))
-							return true;
+							bFound = true;
 					}
 				}
+
+				if (bFound != ruleTermX.Logic)
+					return false;
 			}
 
-			return false;
+			return true;
 		}
 
 		private bool CompareParameter(DateTime Param, Collection colTerms)
@@ -798,7 +802,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		private bool HaveAffectedRowsVariables(PriceRule prX)
 		{
 			bool bResult = false;
-			if (!(prX.ActionString.ToLower().IndexOf("varaffectedrows") == -1) | !(prX.ActionString.ToLower().IndexOf("varaffectedquantity") == -1) | !(prX.ActionString.ToLower().IndexOf("varaffectedsum") == -1))
+			if (!(prX.ActionString.ToLower().IndexOf("varaffectedrows") == -1) | !(prX.ActionString.ToLower().IndexOf("varaffectedquantity") == -1) | !(prX.ActionString.ToLower().IndexOf("varaffectedsum") == -1) | !(prX.ActionString.ToLower().IndexOf("varaffectedpricesum") == -1))
 				bResult = true;
 			return bResult;
 		}
@@ -908,6 +912,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 						{
 							int iSpace;
 							iSpace = sScript.IndexOf(" ");
+							if (iSpace == -1)
+							{
+								//a command without an argument, such as exit or stop
+								sScript += " ";
+								iSpace = sScript.Length - 1;
+							}
 							string sCommand = sScript.Substring(0, iSpace).ToLower();
 							if (string.Compare(sCommand, "exit", false) == 0)
 							{

@@ -207,7 +207,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				string y;
 
 				s = new string[]{""};
-				res = false;
+				res = true;
 				c = this.m_terms.FindTerms("operation");
 				foreach (object bc_Item in c)
 				{
@@ -215,6 +215,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 					tx = argTDest;
 					if (tx.Term.IndexOf("=") != -1)
 					{
+						bool found = false;
 						s = tx.Term.Substring(tx.Term.IndexOf("=") + 1).Split(',');
 
 						foreach (var i in s)
@@ -222,14 +223,11 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 							y = i;
 							if (checked((byte)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(y)) == (byte)operType)
 							{
-								res = true;
+								found = true;
 								break;
 							}
 						}
-						if (!tx.Logic)
-						{
-							res = ! res;
-						}
+						res &= (found == tx.Logic);
 					}
 				}
 				result = res;

@@ -170,6 +170,14 @@ namespace PriceRules.Telbebex.Operations.PriceRules
             this.m_turnoverSum = double.MinValue;
             this.m_paymentSum = double.MinValue;
             this.m_unpaidDocumentsSum = double.MinValue;
+            this.m_operType = TOperType.NonValid;
+            this.m_monthTurnoverSum = 0;
+            this.m_duplicatedRows = false;
+            this.m_insufficientQtty = false;
+            this.m_lossPrice = false;
+            this.m_advancePaymentBalance = 0;
+            this.m_advancePaymentBalanceInObject = 0;
+            this.m_paymentTransaction = 0;
         }
 
         public double SumGoodQtty(int iID)

@@ -224,7 +224,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				{
 					object item = m_termsCollection[k];
 					TPriceRuleTerm argTDest = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
-					if (argTDest.Term.ToLower().StartsWith(sName.ToLower()) && ! argTDest.Term.ToLower().Trim().StartsWith(sName.ToLower() + "group") && (argTDest.Logic == bLogic))
+					if (CompareTerm(argTDest, sName) && (argTDest.Logic == bLogic))
 					{
 						m_termsCollection.Remove(k);
 						bDeleted = true;
