@@ -87,6 +87,10 @@ namespace TorveLin.Tests
 
         private sealed class BoxControl : DoubleBufferedControl
         {
+            public void Recreate()
+            {
+                RecreateHandle();
+            }
         }
 
         [Fact]
@@ -96,9 +100,10 @@ namespace TorveLin.Tests
             {
                 BoxControl control = new BoxControl();
                 control.Size = new Size(40, 30);
+                Brush fill = Brushes.Red;
                 control.PaintOffScreen += delegate(object sender, CancelablePaintEventArgs e)
                 {
-                    e.Graphics.FillRectangle(Brushes.Red, 0, 0, 20, 30);
+                    e.Graphics.FillRectangle(fill, 0, 0, 20, 30);
                 };
                 bool suspended = false, resumed = false;
                 control.PaintingSuspended += delegate { suspended = true; };
@@ -115,6 +120,13 @@ namespace TorveLin.Tests
                 WaitFor(() => suspended && resumed);
                 Assert.True(suspended);
                 Assert.True(resumed);
+
+                // A new window handle, as re-parenting makes, takes up painting again.
+                control.Recreate();
+                fill = Brushes.Blue;
+                control.InvokePaintOffScreen();
+                WaitFor(() => control.OnScreenBitmap.GetPixel(5, 5).ToArgb() == Color.Blue.ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), control.OnScreenBitmap.GetPixel(5, 5).ToArgb());
             }
         }
     }

@@ -33,10 +33,10 @@ namespace TorveLin
         {
             DeployToMyComputerTargetProperty = typeof(EventHandler).GetProperty("Target");
             DelegateTargetProperty = typeof(Delegate).GetField("_target", BindingFlags.Instance | BindingFlags.NonPublic);
-            MethodCache = new Hashtable();
-            AsyncMethodCache = new Hashtable();
-            TargetCache = new Hashtable();
-            InvokeRequiredCache = new Hashtable();
+            MethodCache = Hashtable.Synchronized(new Hashtable());
+            AsyncMethodCache = Hashtable.Synchronized(new Hashtable());
+            TargetCache = Hashtable.Synchronized(new Hashtable());
+            InvokeRequiredCache = Hashtable.Synchronized(new Hashtable());
             pReflectionCacheSize = 200;
             ShutdownSignal = new DynamicEventShutdownSignal();
         }
@@ -322,9 +322,9 @@ namespace TorveLin
                 try
                 {
                     // If the control cannot accept Invoke, the handler is called directly on this
-                    // thread. It is passed EventArgs.Empty instead of the original args.
-                    UnmarshalledInvoke(method,
-                                       parameters[0]);
+                    // thread with the original sender and args.
+                    UnmarshalledInvokeInternal(method,
+                                               parameters);
                 }
                 catch (Exception ex)
                 {

@@ -71,6 +71,7 @@ namespace TorveLin.Controls
 		private bool IsRefreshAllowed = true;
 		private bool AllowPainting;
 		private bool pIsPaintingOnSeparateThread;
+		private bool WasPaintingOnSeparateThread;
 		[NonSerialized]
 		private Thread PaintingThread;
 		[NonSerialized]
@@ -456,6 +457,7 @@ namespace TorveLin.Controls
 					System.Threading.Monitor.Enter(objLockHandle = OffScreenSyncRoot);
 					try
 					{
+						if(OffScreenGraphics != null) OffScreenGraphics.Dispose();
 						pOffScreenBitmap.Dispose();
 						pOffScreenBitmap = new Bitmap(ControlWidth, ControlHeight);
 						OffScreenGraphics = Graphics.FromImage(pOffScreenBitmap);
@@ -724,6 +726,7 @@ namespace TorveLin.Controls
 				try
 				{
 					AllowPainting = false;
+					WasPaintingOnSeparateThread = IsPaintingOnSeparateThread;
 					IsPaintingOnSeparateThread = false;
 				}
 				catch(ThreadAbortException)
@@ -759,6 +762,12 @@ namespace TorveLin.Controls
 						AllowPainting = true; /* initial value */
 						NeedNewBitmaps = true;
 					}
+				}
+				else
+				{
+					// a new handle, as after re-parenting: take up what OnHandleDestroyed stopped
+					AllowPainting = true;
+					IsPaintingOnSeparateThread = WasPaintingOnSeparateThread;
 				}
 
 				BeginInvokePaintOffScreen();
@@ -892,7 +901,7 @@ namespace TorveLin.Controls
 		/// <summary>Destructor bound to control through Dispose() callback.</summary>
 		~DoubleBufferedControl()
 		{
-			Dispose(true);
+			Dispose(false);
 		}
 		/// <summary>
 		///		Disposes of components.
@@ -908,6 +917,15 @@ namespace TorveLin.Controls
 				IsPaintingOnSeparateThread = false;
 			}
 			catch{}
+
+			if(OffScreenGraphics != null)
+			{
+				try
+				{
+					OffScreenGraphics.Dispose();
+				}
+				catch{}
+			}
 
 			if(pOffScreenBitmap != null)
 			{

@@ -448,11 +448,12 @@ namespace TorveLin.Threading
                     lock (pThreads.SyncRoot)
                     {
                         // Lowering MaximumThreads retires surplus threads one at a time. Each
-                        // thread that finishes an iteration while Count is above the cap exits,
-                        // and the finally block removes it. With 5 threads and a cap of 3, two
+                        // thread that finishes an iteration while Count is above the cap removes
+                        // itself under this lock and exits. With 5 threads and a cap of 3, two
                         // threads leave.
                         if (pThreads.Count > pMaximumThreads)
                         {
+                            pThreads.Remove(System.Threading.Thread.CurrentThread);
                             return;
                         }
                     }
