@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using GpsPty;
@@ -238,6 +240,8 @@ namespace TorveLin.Tests
             Assert.Equal(new Packet[] { second, third }, new List<object>(Enumerate(packets)).ToArray());
             Assert.Equal(2, synchronized.Count);
             Assert.Same(third, synchronized[1]);
+            Assert.False(((System.Collections.ICollection)packets).IsSynchronized);
+            Assert.True(((System.Collections.ICollection)synchronized).IsSynchronized);
         }
 
         private static IEnumerable<object> Enumerate(PacketCollection packets)
@@ -269,6 +273,52 @@ namespace TorveLin.Tests
             {
                 shared.Close();
             }
+        }
+
+        /// <summary>A source that has failed, as a receiver that was unplugged.</summary>
+        private sealed class FailedStream : MemoryStream
+        {
+            public int Reads;
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                Reads++;
+                throw new IOException("The device is gone.");
+            }
+        }
+
+        [Fact]
+        public void SharedReadStreamReadsANetworkStreamAndWaitsOnAFailedSource()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (TcpClient client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (TcpClient server = listener.AcceptTcpClient())
+                {
+                    SharedReadStream shared = new SharedReadStream(server.GetStream());
+                    try
+                    {
+                        Stream reader = shared.GetStream();
+                        byte[] sentence = Encoding.ASCII.GetBytes("$PGRMM,WGS 84*06\r\n");
+                        client.GetStream().Write(sentence, 0, sentence.Length);
+                        WaitFor(() => reader.Length == sentence.Length);
+                        Assert.Equal("$PGRMM,WGS 84*06\r\n", new StreamReader(reader).ReadToEnd());
+                    }
+                    finally
+                    {
+                        shared.Close();
+                    }
+                }
+            }
+            listener.Stop();
+
+            FailedStream failed = new FailedStream();
+            new SharedReadStream(failed);
+            Thread.Sleep(500);
+            failed.Close();
+            Assert.InRange(failed.Reads, 1, 20);
         }
     }
 }

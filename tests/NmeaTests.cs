@@ -138,6 +138,7 @@ namespace TorveLin.Tests
             Assert.Equal(utc, ggqBack.UtcDateTime);
             Assert.Equal(ggq.Position, ggqBack.Position);
             Assert.Equal(FixQuality.NavigationFixNoRealtimePosition, ggqBack.FixQuality);
+            Assert.True(ggqBack.IsFixObtained);
             Assert.Equal(2.5, ggqBack.MeanDilutionOfPrecision.Value);
             Assert.Equal(40.3, ggqBack.Altitude.ToMeters().Value, 6);
             Assert.Equal(ggqBack.Altitude.ToString() + " " + rmcBack.Speed.ToString(), string.Format("{0} {1}", ggqBack.Altitude, rmcBack.Speed));

@@ -293,7 +293,7 @@ namespace TorveLin.IO
         {
             get
             {
-                return true;
+                return pItems.IsSynchronized;
             }
         }
         

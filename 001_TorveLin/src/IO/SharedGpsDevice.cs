@@ -153,7 +153,7 @@ namespace TorveLin.IO
                     key = Registry.LocalMachine.OpenSubKey(@"ControlPanel\GPS Settings");
 
                     if (key != null)
-                        return Convert.ToBoolean(key.GetValue("Hide", 0));
+                        return !Convert.ToBoolean(key.GetValue("Hide", 0));
 
                     return true;
                 }
@@ -173,10 +173,10 @@ namespace TorveLin.IO
 
                 try
                 {
-                    key = Registry.LocalMachine.OpenSubKey(@"ControlPanel\GPS Settings");
+                    key = Registry.LocalMachine.OpenSubKey(@"ControlPanel\GPS Settings", true);
 
                     if (key != null)
-                        key.SetValue("Hide", 0);
+                        key.SetValue("Hide", value ? 0 : 1);
                 }
                 catch
                 { }
@@ -308,6 +308,8 @@ namespace TorveLin.IO
                     else
                         return "Shared GPS Device (" + pSourceDevice.ToString() + ")";
                 }
+                else if (pSourceDevice == null)
+                    return "Shared GPS Device (" + pDeviceName + ")";
                 else
                 {
                     return "Shared GPS Device (" + pDeviceName + " on " + pSourceDevice.ToString() + ")";
@@ -326,14 +328,14 @@ namespace TorveLin.IO
                 return this.ImmediateNeedStream;
             }
 
-            if (this.IsProprietaryDriver)
+            if (this.IsProprietaryDriver && this.pSourceDevice != null)
                 return new SerialStream(this.SharedPortName, this.pSourceDevice.BaudRate);
             else
                 return new SerialStream(this.SharedPortName, BaudRate.Baud115200);
         }
 
         public override string Protocol
-        { get { return pSourceDevice.Protocol; } }
+        { get { return pSourceDevice == null ? base.Protocol : pSourceDevice.Protocol; } }
 
         protected override void OnProtocolDetected(Interpreter interpreter)
         { pDeviceName = interpreter.DeviceName; }

@@ -26,7 +26,8 @@ namespace TorveLin.IO
         public SharedReadStream(Stream baseStream)
         {
             this.pBaseStream = baseStream;
-            long tempLength = this.pBaseStream.Length;
+            // A NetworkStream has no Length; the channels check it the same way.
+            long tempLength = (this.pBaseStream is System.Net.Sockets.NetworkStream) ? 0 : this.pBaseStream.Length;
             // The default channel is registered before the reading thread starts, so it receives
             // every byte read from the base stream.
             this.pDefaultStream = this.GetStream();
@@ -227,7 +228,7 @@ namespace TorveLin.IO
         /// <param name="count">Specifies the maximum number of bytes to be written into the underlying base stream.</param>
         public override void Write(byte[] buffer, int offset, int count)
         {
-            this.pBaseStream.Write(buffer, offset, count);
+            this.pDefaultStream.Write(buffer, offset, count);
         }
 
         /// <summary>
@@ -331,7 +332,7 @@ namespace TorveLin.IO
         /// <param name="value">Specifies the byte value to write.</param>
         public override void WriteByte(byte value)
         {
-            this.pBaseStream.WriteByte(value);
+            this.pDefaultStream.WriteByte(value);
         }
 
         /// <summary>
@@ -353,7 +354,7 @@ namespace TorveLin.IO
                         }
                     }
                     long currentPosition;
-                    long tempLength = this.pBaseStream.Length;
+                    long tempLength = (this.pBaseStream is System.Net.Sockets.NetworkStream) ? 0 : this.pBaseStream.Length;
                     // This reads the larger of the reported length and BufferSize in one call, so
                     // data already waiting in the base stream is taken at once.
                     long tempBufferSize = ((tempLength > this.pBufferSize) ? tempLength : this.pBufferSize);
@@ -437,6 +438,8 @@ namespace TorveLin.IO
                 }
                 catch
                 {
+                    // A failing source is retried after the same wait as an idle one, not at once.
+                    Thread.Sleep(100);
                 }
                 finally
                 {
@@ -457,7 +460,7 @@ namespace TorveLin.IO
         Stream _ReadStream;
         Stream _WriteStream;
         object _ReadSyncRoot = new object();
-        object _WriteSyncRoot = new object();
+        object _WriteSyncRoot;
 
         /// <summary>
         /// Creates a new DualChannelStream utilizing the specified reading and writing streams.
@@ -469,6 +472,8 @@ namespace TorveLin.IO
             // Both streams are used as given; neither is opened or positioned here.
             this._ReadStream = readingStream;
             this._WriteStream = writingStream;
+            // Every channel over the same writing stream shares its write lock.
+            this._WriteSyncRoot = writingStream;
         }
 
         /// <summary>
@@ -512,7 +517,7 @@ namespace TorveLin.IO
         /// <param name="count">Specifies the maximum number of bytes to write.</param>
         public override void Write(byte[] buffer, int offset, int count)
         {
-            // Writes take their own lock, so they never wait for a read in progress.
+            // Writes take the writing stream's lock, so they never wait for a read in progress.
             lock (this._WriteSyncRoot)
             {
                 this._WriteStream.Write(buffer, offset, count);
@@ -599,24 +604,24 @@ namespace TorveLin.IO
         }
 
         /// <summary>
-        /// Gets whether the reading stream can be written to or not.
+        /// Gets whether the writing stream can be written to or not.
         /// </summary>
         public override bool CanWrite
         {
             get
             {
-                return this._ReadStream.CanWrite;
+                return this._WriteStream.CanWrite;
             }
         }
 
         /// <summary>
-        /// Flushes the reading stream under the write synchronization lock.
+        /// Flushes the writing stream under the write synchronization lock.
         /// </summary>
         public override void Flush()
         {
             lock (this._WriteSyncRoot)
             {
-                this._ReadStream.Flush();
+                this._WriteStream.Flush();
             }
         }
 

@@ -103,6 +103,8 @@ namespace TorveLin.Gps.Emulators
 
             lock (ControlSyncRoot)
             {
+                if (pIsOpen) { return; } // Another thread opened it while this one waited
+
                 Initialize();
 
                 try
@@ -189,8 +191,11 @@ namespace TorveLin.Gps.Emulators
                         // Get the upcoming bearing to the next route point
                         pBearing = pPosition.BearingTo(pRoute[RouteIndex]);
 
-                        // Randomize our actions somewhat
-                        switch (Generator.Next(5))
+                        // Randomize our actions somewhat; the generator is shared by all emulators
+                        int action;
+                        lock (Generator)
+                            action = Generator.Next(5);
+                        switch (action)
                         {
                             case 1: // Increase altitude
                                 pAltitude = pAltitude.Add(new Distance(1.0, DistanceUnit.Foot)).ToLocalUnitType();

@@ -290,10 +290,9 @@ namespace TorveLin.Gps.Nmea
         {
             get
             {
-                // The parser only yields NoFix and the codes 1 to 3. Of those, only the two
-                // real-time values count as a fix here, and NavigationFixNoRealtimePosition does
-                // not.
-                return (((this.pFixQuality == FixQuality.DifferentialGpsFix) || (this.pFixQuality == FixQuality.GpsFix)) || ((this.pFixQuality == FixQuality.RealTimePositionAmbiguitiesFixed) || (this.pFixQuality == FixQuality.RealTimePositionAmbiguitiesNotFixed)));
+                // The parser only yields NoFix and the codes 1 to 3, and each of the codes 1 to 3
+                // is a fix.
+                return (((this.pFixQuality == FixQuality.DifferentialGpsFix) || (this.pFixQuality == FixQuality.GpsFix)) || (this.pFixQuality == FixQuality.NavigationFixNoRealtimePosition) || ((this.pFixQuality == FixQuality.RealTimePositionAmbiguitiesFixed) || (this.pFixQuality == FixQuality.RealTimePositionAmbiguitiesNotFixed)));
             }
         }
 
@@ -308,13 +307,13 @@ namespace TorveLin.Gps.Nmea
         }
 
         /// <summary>
-        /// Represents a GpggkSentence the contains invalid information.  This field is read-only.
-        /// </summary>
-        public static readonly GpggkSentence Empty = new GpggkSentence(DateTime.UtcNow, Position.Empty, FixQuality.NoFix, 0, DilutionOfPrecision.Maximum, Distance.Empty);
-        /// <summary>
         /// Specifies the number of decimal places of precision to represent Latitude and Longitude with during string conversion.
         /// </summary>
         public new static int MaximumPrecisionDigits = 4;
+        /// <summary>
+        /// Represents a GpggkSentence the contains invalid information.  This field is read-only.
+        /// </summary>
+        public static readonly GpggkSentence Empty = new GpggkSentence(DateTime.UtcNow, Position.Empty, FixQuality.NoFix, 0, DilutionOfPrecision.Maximum, Distance.Empty);
 
         /// <summary>
         /// Gets whether this sentence type is supported by this computer.  This read-only property should always return True.

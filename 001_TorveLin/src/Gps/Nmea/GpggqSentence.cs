@@ -298,6 +298,7 @@ namespace TorveLin.Gps.Nmea
 			{
 				return pFixQuality == FixQuality.DifferentialGpsFix ||
 					pFixQuality == FixQuality.GpsFix ||
+					pFixQuality == FixQuality.NavigationFixNoRealtimePosition ||
 					pFixQuality == FixQuality.RealTimePositionAmbiguitiesFixed ||
 					pFixQuality == FixQuality.RealTimePositionAmbiguitiesNotFixed;
 			}

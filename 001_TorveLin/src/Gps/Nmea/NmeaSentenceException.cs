@@ -75,8 +75,9 @@ namespace TorveLin.Gps.Nmea
 		public NmeaSentence Sentence
 		{
 			// The constructor accepts only an NmeaSentenceException, so this cast holds for any
-			// non-null exception. The sentence is then read through that exception's own property.
-			get{return ((NmeaSentenceException)Exception).Sentence;}
+			// non-null exception. The sentence is then read through that exception's own property;
+			// Empty, which has no exception, has no sentence.
+			get{return Exception == null ? null : ((NmeaSentenceException)Exception).Sentence;}
 		}
 		#endregion
 
