@@ -31,7 +31,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		/// </summary>
 		public double CalcString (string expr)
 		{
-			string prevExpr;
+			string character;
 			double Result = 0;
 			int i = 0, startpos = 0, endpos = 0;
 			m_calculationError = string.Empty;
@@ -44,10 +44,10 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 						m_calculationError = "The expression is missing a parenthesis";
 						throw new Exception ();
 					}
-					prevExpr = Strings.Mid (expr, i, 1);
-					if (prevExpr == "(")
+					character = Strings.Mid (expr, i, 1);
+					if (character == "(")
 						startpos = i;
-					else if (prevExpr == ")") {
+					else if (character == ")") {
 
 						if (startpos == 0) {
 							m_calculationError = "The expression is missing a parenthesis";
@@ -225,39 +225,38 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		}
 
 		//prosto pressmqtane na izraza
-		private string Eval (string temp, string sign, string prevExpr)
+		private string Eval (string rightOperand, string sign, string leftOperand)
 		{
            
 			string returnExpr = string.Empty;
-			var _switch = sign;
 
-			if (_switch == "+") {
-				returnExpr = Conversion.Str (Conversion.Val (prevExpr) + Conversion.Val (temp));
+			if (sign == "+") {
+				returnExpr = Conversion.Str (Conversion.Val (leftOperand) + Conversion.Val (rightOperand));
 
-			} else if (_switch == "-") {
-				returnExpr = Conversion.Str (Conversion.Val (prevExpr) - Conversion.Val (temp));
-			} else if (_switch == "*") {
-				returnExpr = Conversion.Str (Conversion.Val (prevExpr) * Conversion.Val (temp));
-			} else if (_switch == "/") {
-				if (Conversion.Val (temp) == 0) {
+			} else if (sign == "-") {
+				returnExpr = Conversion.Str (Conversion.Val (leftOperand) - Conversion.Val (rightOperand));
+			} else if (sign == "*") {
+				returnExpr = Conversion.Str (Conversion.Val (leftOperand) * Conversion.Val (rightOperand));
+			} else if (sign == "/") {
+				if (Conversion.Val (rightOperand) == 0) {
 					returnExpr = "0";   //za da izbegna division by zero;
 				} else {
-					returnExpr = Conversion.Str (Conversion.Val (prevExpr) / Conversion.Val (temp));
+					returnExpr = Conversion.Str (Conversion.Val (leftOperand) / Conversion.Val (rightOperand));
 				}
 
-			} else if (_switch == "^") {
-				returnExpr = Conversion.Str (Math.Pow (Conversion.Val (prevExpr), Conversion.Val (temp)));
-			} else if (_switch == @"\") {
-				if (Conversion.Val (temp) == 0) {
+			} else if (sign == "^") {
+				returnExpr = Conversion.Str (Math.Pow (Conversion.Val (leftOperand), Conversion.Val (rightOperand)));
+			} else if (sign == @"\") {
+				if (Conversion.Val (rightOperand) == 0) {
 					returnExpr = "0";
 				} else {
-					returnExpr = Conversion.Str ((long)System.Math.Round (Conversion.Val (prevExpr)) / (long)System.Math.Round (Conversion.Val (temp)));
+					returnExpr = Conversion.Str ((long)System.Math.Round (Conversion.Val (leftOperand)) / (long)System.Math.Round (Conversion.Val (rightOperand)));
 				}
-			} else if (_switch == "%") {
-				if (Conversion.Val (temp) == 0) {
+			} else if (sign == "%") {
+				if (Conversion.Val (rightOperand) == 0) {
 					returnExpr = "0";
 				} else {
-					returnExpr = Conversion.Str (Conversion.Val (prevExpr) % Conversion.Val (temp));
+					returnExpr = Conversion.Str (Conversion.Val (leftOperand) % Conversion.Val (rightOperand));
 				}
 			} else {
 				returnExpr = string.Empty;

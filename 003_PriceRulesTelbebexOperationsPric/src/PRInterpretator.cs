@@ -223,7 +223,7 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 
 			}
-			catch (Exception exc)
+			catch (Exception)
 			{
             MessageBox.Show("Global command execute exception. Telbebex.Operations.PriceRule.PRInterpretator.ExecuteGlobalCommands()");
 
@@ -445,19 +445,17 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 					dRightVar = EvaluateExpression(ReplaceDescriptionVariables(sRightString));
 				}
 
-				string tempLoopVar_sSign = sSign;
-
-				if (string.Compare(tempLoopVar_sSign, "<", false) == 0)
+				if (string.Compare(sSign, "<", false) == 0)
 				{
 					if (Param <= dRightVar ^ ruleTermX.Logic)
 						return false;
 				}
-				else if (string.Compare(tempLoopVar_sSign, ">", false) == 0)
+				else if (string.Compare(sSign, ">", false) == 0)
 				{
 					if (Param >= dRightVar ^ ruleTermX.Logic)
 						return false;
 				}
-				else if (string.Compare(tempLoopVar_sSign, "=", false) == 0)
+				else if (string.Compare(sSign, "=", false) == 0)
 				{
 					if (Param == dRightVar ^ ruleTermX.Logic)
 						return false;
@@ -626,19 +624,17 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 						dRightDatePart = dRightPart;
 				}
 
-				string tempLoopVar_sSign = sSign;
-
-				if (string.Compare(tempLoopVar_sSign, "<", false) == 0)
+				if (string.Compare(sSign, "<", false) == 0)
 				{
 					if (DateTime.Compare(Param, dRightDatePart) <= 0 ^ ruleTermX.Logic)
 						return false;
 				}
-				else if (string.Compare(tempLoopVar_sSign, ">", false) == 0)
+				else if (string.Compare(sSign, ">", false) == 0)
 				{
 					if (DateTime.Compare(Param, dRightDatePart) >= 0 ^ ruleTermX.Logic)
 						return false;
 				}
-				else if (string.Compare(tempLoopVar_sSign, "=", false) == 0)
+				else if (string.Compare(sSign, "=", false) == 0)
 				{
 					if (DateTime.Compare(Param, dRightDatePart) == 0 ^ ruleTermX.Logic)
 						return false;
@@ -724,77 +720,68 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 		private void InitDescriptionVariables()
 		{
-			TRowData rowX;
 			m_dictDescriptionVariables = new System.Collections.Generic.SortedDictionary<string, double>(new DescriptionVariablesComparer());
+			m_dictDescriptionVariables.Clear();
+			m_dictDescriptionVariables.Add("Qtty", 0d);
+			m_dictDescriptionVariables.Add("Price", 0d);
+			m_dictDescriptionVariables.Add("PrcSum", 0d);
+			m_dictDescriptionVariables.Add("Discount", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcIn", 0d);
+			m_dictDescriptionVariables.Add("PaymentSum", m_parameter.PaymentSum);
+			m_dictDescriptionVariables.Add("TurnoverSum", m_parameter.TurnoverSum);
+			m_dictDescriptionVariables.Add("QuantitySum", 0d);
+			m_dictDescriptionVariables.Add("LastSalePrc", 0d);
+			m_dictDescriptionVariables.Add("DocumentSum", m_parameter.DocumentSum);
+			m_dictDescriptionVariables.Add("varGlobalSum", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut01", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut02", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut03", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut04", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut05", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut06", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut07", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut08", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut09", 0d);
+			m_dictDescriptionVariables.Add("GoodPrcOut10", 0d);
+			m_dictDescriptionVariables.Add("varGlobalRows", 0d);
+			m_dictDescriptionVariables.Add("varAffectedSum", 0d);
+			m_dictDescriptionVariables.Add("varAffectedRows", 0d);
+			m_dictDescriptionVariables.Add("MonthTurnoverSum", m_parameter.MonthTurnoverSum);
+			m_dictDescriptionVariables.Add("varGlobalQuantity", 0d);
+			m_dictDescriptionVariables.Add("varGlobalPriceSum", 0d);
+			m_dictDescriptionVariables.Add("UnpaidDocumentsSum", m_parameter.UnpaidDocumentsSum);
+			m_dictDescriptionVariables.Add("varAffectedQuantity", 0d);
+			m_dictDescriptionVariables.Add("varAffectedPriceSum", 0d);
+			m_dictDescriptionVariables.Add("AdvancePaymentBalance", m_parameter.AdvancePaymentBalance);
+			m_dictDescriptionVariables.Add("AdvPaymentBalanceInObject", m_parameter.AdvancePaymentBalanceInObject);
+			m_dictDescriptionVariables.Add("MonthTurnoverSumInclOperation", m_parameter.DocumentSum + m_parameter.MonthTurnoverSum);
+			foreach (TRowData rowX in m_parameter.Goods)
 			{
-				var withBlock = m_dictDescriptionVariables;
-				withBlock.Clear();
-				withBlock.Add("Qtty", 0d);
-				withBlock.Add("Price", 0d);
-				withBlock.Add("PrcSum", 0d);
-				withBlock.Add("Discount", 0d);
-				withBlock.Add("GoodPrcIn", 0d);
-				withBlock.Add("PaymentSum", m_parameter.PaymentSum);
-				withBlock.Add("TurnoverSum", m_parameter.TurnoverSum);
-				withBlock.Add("QuantitySum", 0d);
-				withBlock.Add("LastSalePrc", 0d);
-				withBlock.Add("DocumentSum", m_parameter.DocumentSum);
-				withBlock.Add("varGlobalSum", 0d);
-				withBlock.Add("GoodPrcOut01", 0d);
-				withBlock.Add("GoodPrcOut02", 0d);
-				withBlock.Add("GoodPrcOut03", 0d);
-				withBlock.Add("GoodPrcOut04", 0d);
-				withBlock.Add("GoodPrcOut05", 0d);
-				withBlock.Add("GoodPrcOut06", 0d);
-				withBlock.Add("GoodPrcOut07", 0d);
-				withBlock.Add("GoodPrcOut08", 0d);
-				withBlock.Add("GoodPrcOut09", 0d);
-				withBlock.Add("GoodPrcOut10", 0d);
-				withBlock.Add("varGlobalRows", 0d);
-				withBlock.Add("varAffectedSum", 0d);
-				withBlock.Add("varAffectedRows", 0d);
-				withBlock.Add("MonthTurnoverSum", m_parameter.MonthTurnoverSum);
-				withBlock.Add("varGlobalQuantity", 0d);
-				withBlock.Add("varGlobalPriceSum", 0d);
-				withBlock.Add("UnpaidDocumentsSum", m_parameter.UnpaidDocumentsSum);
-				withBlock.Add("varAffectedQuantity", 0d);
-				withBlock.Add("varAffectedPriceSum", 0d);
-				withBlock.Add("AdvancePaymentBalance", m_parameter.AdvancePaymentBalance);
-				withBlock.Add("AdvPaymentBalanceInObject", m_parameter.AdvancePaymentBalanceInObject);
-				withBlock.Add("MonthTurnoverSumInclOperation", m_parameter.DocumentSum + m_parameter.MonthTurnoverSum);
-				foreach (TRowData tempLoopVar_rowX in m_parameter.Goods)
-				{
-					rowX = tempLoopVar_rowX;
-					m_dictDescriptionVariables["varGlobalQuantity"] = m_dictDescriptionVariables["varGlobalQuantity"] + rowX.Qtty;
-					m_dictDescriptionVariables["varGlobalSum"] = m_dictDescriptionVariables["varGlobalSum"] + rowX.PriceSum;
-					m_dictDescriptionVariables["varGlobalPriceSum"] = m_dictDescriptionVariables["varGlobalPriceSum"] + rowX.Price;
-				}
+				m_dictDescriptionVariables["varGlobalQuantity"] = m_dictDescriptionVariables["varGlobalQuantity"] + rowX.Qtty;
+				m_dictDescriptionVariables["varGlobalSum"] = m_dictDescriptionVariables["varGlobalSum"] + rowX.PriceSum;
+				m_dictDescriptionVariables["varGlobalPriceSum"] = m_dictDescriptionVariables["varGlobalPriceSum"] + rowX.Price;
 			}
 		}
 
 		private void CalculateGlobalDescriptionVariables(PriceRule prX)
 		{
 			bool bAffected = false;
-			TRowData rowX;
 
 			//get global variables values
-			var withBlock = m_dictDescriptionVariables;
-			withBlock["varGlobalRows"] = m_parameter.Goods.Count;
-			withBlock["varAffectedRows"] = 0d;
-			withBlock["varAffectedQuantity"] = 0d;
-			withBlock["varAffectedSum"] = 0d;
-			withBlock["varAffectedPriceSum"] = 0d;
+			m_dictDescriptionVariables["varGlobalRows"] = m_parameter.Goods.Count;
+			m_dictDescriptionVariables["varAffectedRows"] = 0d;
+			m_dictDescriptionVariables["varAffectedQuantity"] = 0d;
+			m_dictDescriptionVariables["varAffectedSum"] = 0d;
+			m_dictDescriptionVariables["varAffectedPriceSum"] = 0d;
 			bAffected = HaveAffectedRowsVariables(prX);
-			foreach (TRowData tempLoopVar_rowX in m_parameter.Goods)
+			foreach (TRowData rowX in m_parameter.Goods)
 			{
-				rowX = tempLoopVar_rowX;
-
 				if (bAffected && LocalTerm(rowX, prX) && rowX.State != RowState.New)
 				{
-					withBlock["varAffectedRows"] = (int)Math.Round(withBlock["varAffectedRows"]) + 1;
-					withBlock["varAffectedQuantity"] = withBlock["varAffectedQuantity"] + rowX.Qtty;
-					withBlock["varAffectedSum"] = withBlock["varAffectedSum"] + rowX.PriceSum;
-					withBlock["varAffectedPriceSum"] = withBlock["varAffectedPriceSum"] + rowX.Price;
+					m_dictDescriptionVariables["varAffectedRows"] = (int)Math.Round(m_dictDescriptionVariables["varAffectedRows"]) + 1;
+					m_dictDescriptionVariables["varAffectedQuantity"] = m_dictDescriptionVariables["varAffectedQuantity"] + rowX.Qtty;
+					m_dictDescriptionVariables["varAffectedSum"] = m_dictDescriptionVariables["varAffectedSum"] + rowX.PriceSum;
+					m_dictDescriptionVariables["varAffectedPriceSum"] = m_dictDescriptionVariables["varAffectedPriceSum"] + rowX.Price;
 				}
 			}
 		}
@@ -810,24 +797,23 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		private void CalculateLocalVariables(TRowData rowX)
 		{
 			//get local variables values
-			var withBlock = m_dictDescriptionVariables;
-			withBlock["Qtty"] = rowX.Qtty;
-			withBlock["Price"] = rowX.Price;
-			withBlock["QuantitySum"] = m_parameter.SumGoodQtty(rowX.GoodID);
-			withBlock["Discount"] = rowX.Discount;
-			withBlock["PrcSum"] = rowX.PriceSum;
-			withBlock["LastSalePrc"] = rowX.LastSalePrice;
-			withBlock["GoodPrcIn"] = rowX.PriceIn;
-			withBlock["GoodPrcOut01"] = rowX.PriceGroups[0];
-			withBlock["GoodPrcOut02"] = rowX.PriceGroups[1];
-			withBlock["GoodPrcOut03"] = rowX.PriceGroups[2];
-			withBlock["GoodPrcOut04"] = rowX.PriceGroups[3];
-			withBlock["GoodPrcOut05"] = rowX.PriceGroups[4];
-			withBlock["GoodPrcOut06"] = rowX.PriceGroups[5];
-			withBlock["GoodPrcOut07"] = rowX.PriceGroups[6];
-			withBlock["GoodPrcOut08"] = rowX.PriceGroups[7];
-			withBlock["GoodPrcOut09"] = rowX.PriceGroups[8];
-			withBlock["GoodPrcOut10"] = rowX.PriceGroups[9];
+			m_dictDescriptionVariables["Qtty"] = rowX.Qtty;
+			m_dictDescriptionVariables["Price"] = rowX.Price;
+			m_dictDescriptionVariables["QuantitySum"] = m_parameter.SumGoodQtty(rowX.GoodID);
+			m_dictDescriptionVariables["Discount"] = rowX.Discount;
+			m_dictDescriptionVariables["PrcSum"] = rowX.PriceSum;
+			m_dictDescriptionVariables["LastSalePrc"] = rowX.LastSalePrice;
+			m_dictDescriptionVariables["GoodPrcIn"] = rowX.PriceIn;
+			m_dictDescriptionVariables["GoodPrcOut01"] = rowX.PriceGroups[0];
+			m_dictDescriptionVariables["GoodPrcOut02"] = rowX.PriceGroups[1];
+			m_dictDescriptionVariables["GoodPrcOut03"] = rowX.PriceGroups[2];
+			m_dictDescriptionVariables["GoodPrcOut04"] = rowX.PriceGroups[3];
+			m_dictDescriptionVariables["GoodPrcOut05"] = rowX.PriceGroups[4];
+			m_dictDescriptionVariables["GoodPrcOut06"] = rowX.PriceGroups[5];
+			m_dictDescriptionVariables["GoodPrcOut07"] = rowX.PriceGroups[6];
+			m_dictDescriptionVariables["GoodPrcOut08"] = rowX.PriceGroups[7];
+			m_dictDescriptionVariables["GoodPrcOut09"] = rowX.PriceGroups[8];
+			m_dictDescriptionVariables["GoodPrcOut10"] = rowX.PriceGroups[9];
 		}
 
 		private double EvaluateExpression(string expression)
@@ -865,44 +851,42 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				{
 					case ExpresionType.Expression:
 						{
+							string sLowerScript = sScript.ToLower();
+							string sRExpression = sLowerScript.Substring(sLowerScript.IndexOf("=") + 1).Trim();
+							string sLOperand = sLowerScript.Substring(0, sLowerScript.IndexOf("=")).Trim();
+							if (ValidateExpression(sRExpression))
 							{
-								var withBlock = sScript.ToLower();
-								string sRExpression = withBlock.Substring(withBlock.IndexOf("=") + 1).Trim();
-								string sLOperand = withBlock.Substring(0, withBlock.IndexOf("=")).Trim();
-								if (ValidateExpression(sRExpression))
+								double dResult;
+								dResult = 0d;
+								if (sRExpression.StartsWith("rnd"))
 								{
-									double dResult;
-									dResult = 0d;
-									if (sRExpression.StartsWith("rnd"))
-									{
-										if (sRExpression.Length > 4)
-											dResult = Math.Round(EvaluateExpression(sRExpression.Substring(4).Trim()));
-										else
-											dResult = 0d;
-									}
+									if (sRExpression.Length > 4)
+										dResult = Math.Round(EvaluateExpression(sRExpression.Substring(4).Trim()));
 									else
-									{
-										dResult = EvaluateExpression(sRExpression);
-									}
-
-									if (!double.IsNaN(dResult))
-									{
-										SetOperandValue(ref rowX, sLOperand, dResult);
-										resX.RuleResult = Result.Success;
-									}
-									else
-									{
-										MessageBox.Show("ExecuteRuleAction() - Rule Calculation Error");
-										resX.RuleResult = Result.PriceRuleError;
-									}
-
-									nResult = RowState.Changed;
+										dResult = 0d;
 								}
 								else
 								{
-									MessageBox.Show("ExecuteRuleAction() - Rule Validation Error");
+									dResult = EvaluateExpression(sRExpression);
+								}
+
+								if (!double.IsNaN(dResult))
+								{
+									SetOperandValue(ref rowX, sLOperand, dResult);
+									resX.RuleResult = Result.Success;
+								}
+								else
+								{
+									MessageBox.Show("ExecuteRuleAction() - Rule Calculation Error");
 									resX.RuleResult = Result.PriceRuleError;
 								}
+
+								nResult = RowState.Changed;
+							}
+							else
+							{
+								MessageBox.Show("ExecuteRuleAction() - Rule Validation Error");
+								resX.RuleResult = Result.PriceRuleError;
 							}
 
 							break;

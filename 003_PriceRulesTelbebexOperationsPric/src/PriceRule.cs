@@ -137,29 +137,28 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 		public string RuleScript()
 		{
-			string _ret = "IF ";
+			string script = "IF ";
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 
-			foreach (object bc_Item in (System.Collections.IEnumerable)m_terms.TermsCollection)
+			foreach (object item in m_terms.TermsCollection)
 			{
-                TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
-				if (_ret.Length > 4)
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
+				if (script.Length > 4)
 				{
-					_ret += " AND ";
+					script += " AND ";
 				}
 				if (termX.Logic)
 				{
-					_ret += "(" + termX.Term + ")";
+					script += "(" + termX.Term + ")";
 				}
 				else
 				{
-					_ret += "(NOT " + termX.Term + ")";
+					script += "(NOT " + termX.Term + ")";
 				}
 			}
-			_ret += " THEN " + m_actionString;
+			script += " THEN " + m_actionString;
 
-			return _ret;
+			return script;
 		}
 
 		public bool EvaluateScript(string sScript)
@@ -204,23 +203,20 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				Microsoft.VisualBasic.Collection c;
 				TPriceRuleTerm tx;
 				bool res = false;
-				string y;
 
 				s = new string[]{""};
 				res = true;
 				c = this.m_terms.FindTerms("operation");
-				foreach (object bc_Item in c)
+				foreach (object item in c)
 				{
-					TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-					tx = argTDest;
+					tx = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 					if (tx.Term.IndexOf("=") != -1)
 					{
 						bool found = false;
 						s = tx.Term.Substring(tx.Term.IndexOf("=") + 1).Split(',');
 
-						foreach (var i in s)
+						foreach (string y in s)
 						{
-							y = i;
 							if (checked((byte)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(y)) == (byte)operType)
 							{
 								found = true;

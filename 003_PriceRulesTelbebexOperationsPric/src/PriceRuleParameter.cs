@@ -184,12 +184,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
         {
             double d = 0.0;
 
-            foreach (object bc_Item in m_arrRows)
+            foreach (object item in m_arrRows)
             {
-                TRowData argTDest1 = bc_Item == null ? default(TRowData) : (TRowData)bc_Item;
-                if (argTDest1.GoodID == iID)
+                TRowData rowX = item == null ? default(TRowData) : (TRowData)item;
+                if (rowX.GoodID == iID)
                 {
-                    d = d + argTDest1.Qtty;
+                    d = d + rowX.Qtty;
                 }
             }
 

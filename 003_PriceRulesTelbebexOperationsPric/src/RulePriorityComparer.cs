@@ -11,13 +11,8 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 
 		public int Compare(object x, object y)
 		{
-			int iXPriority = default(int);
-			int iYPriority = default(int);
-
-			TRuleStructure argTDest = x == null ? default(TRuleStructure) : (TRuleStructure)x;
-			iXPriority = argTDest.Priority;
-			TRuleStructure argTDest1 = y == null ? default(TRuleStructure) : (TRuleStructure)y;
-			iYPriority = argTDest1.Priority;
+			int iXPriority = (x == null ? default(TRuleStructure) : (TRuleStructure)x).Priority;
+			int iYPriority = (y == null ? default(TRuleStructure) : (TRuleStructure)y).Priority;
 
 			if (iXPriority > iYPriority)
 			{

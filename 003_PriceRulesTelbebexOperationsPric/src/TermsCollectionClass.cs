@@ -35,13 +35,10 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 			Microsoft.VisualBasic.Collection cTermsCollection = new Microsoft.VisualBasic.Collection();
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				bool TempWriteVar2;
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
-				TempWriteVar2 = CompareTerm(termX, sName);
-				if (TempWriteVar2)
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
+				if (CompareTerm(termX, sName))
 				{
 					cTermsCollection.Add(termX,null, null, null);
 				}
@@ -55,10 +52,9 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		{
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 				if (CompareTerm(termX, sName))
 				{
 					return true;
@@ -73,10 +69,9 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		{
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 				if (CompareTerm(termX, sName) & termX.Logic == bLogic)
 				{
 					return true;
@@ -91,16 +86,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		{
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 
-				string element;
-				string[] TempWriteVar4 = GlobalProperties;
-				for (var TempWriteVar5 = 0; TempWriteVar5 < TempWriteVar4.Length; TempWriteVar5++)
+				foreach (string element in GlobalProperties)
 				{
-					element = TempWriteVar4[TempWriteVar5];
 					if (CompareTerm(termX, element))
 					{
 						return true;
@@ -115,16 +106,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		{
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 
-				string element;
-				string[] TempWriteVar7 = LocalProperties;
-				for (var TempWriteVar8 = 0; TempWriteVar8 < TempWriteVar7.Length; TempWriteVar8++)
+				foreach (string element in LocalProperties)
 				{
-					element = TempWriteVar7[TempWriteVar8];
 					if (CompareTerm(termX, element))
 					{
 						return true;
@@ -140,16 +127,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 			Microsoft.VisualBasic.Collection cTermsCollection = new Microsoft.VisualBasic.Collection();
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 
-				string element;
-				string[] TempWriteVar10 = GlobalProperties;
-				for (var TempWriteVar11 = 0; TempWriteVar11 < TempWriteVar10.Length; TempWriteVar11++)
+				foreach (string element in GlobalProperties)
 				{
-					element = TempWriteVar10[TempWriteVar11];
 					if (CompareTerm(termX, element))
 					{
 						cTermsCollection.Add(termX,null, null, null);
@@ -191,16 +174,12 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 			TPriceRuleTerm termX = default(TPriceRuleTerm);
 			Microsoft.VisualBasic.Collection cTermsCollection = new Microsoft.VisualBasic.Collection();
 
-			foreach (object bc_Item in m_termsCollection)
+			foreach (object item in m_termsCollection)
 			{
-				TPriceRuleTerm argTDest = bc_Item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)bc_Item;
-				termX = argTDest;
+				termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
 
-				string element;
-				string[] TempWriteVar13 = LocalProperties;
-				for (var TempWriteVar14 = 0; TempWriteVar14 < TempWriteVar13.Length; TempWriteVar14++)
+				foreach (string element in LocalProperties)
 				{
-					element = TempWriteVar13[TempWriteVar14];
 					if (termX.Term.ToLower().Trim().StartsWith(element)&!(termX.Term.ToLower().Trim().StartsWith(element.ToLower() + "group")))
 					{
 						cTermsCollection.Add(termX,null, null, null);
@@ -223,8 +202,8 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 				do
 				{
 					object item = m_termsCollection[k];
-					TPriceRuleTerm argTDest = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
-					if (CompareTerm(argTDest, sName) && (argTDest.Logic == bLogic))
+					TPriceRuleTerm termX = item == null ? default(TPriceRuleTerm) : (TPriceRuleTerm)item;
+					if (CompareTerm(termX, sName) && (termX.Logic == bLogic))
 					{
 						m_termsCollection.Remove(k);
 						bDeleted = true;
