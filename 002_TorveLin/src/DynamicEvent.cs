@@ -15,8 +15,8 @@ namespace TorveLin
     /// </summary>
     public static class DynamicEvent
     {
-        private static PropertyInfo DeployToMyComputerTargetProperty;
-        private static FieldInfo DelegateTargetProperty;
+        private static PropertyInfo TargetProperty;
+        private static FieldInfo TargetField;
         /// <summary>
         /// Every cache is keyed by delegate. When a cache already holds more entries than
         /// ReflectionCacheSize, it is emptied completely before the new entry is stored. With the
@@ -31,8 +31,8 @@ namespace TorveLin
 
         static DynamicEvent()
         {
-            DeployToMyComputerTargetProperty = typeof(EventHandler).GetProperty("Target");
-            DelegateTargetProperty = typeof(Delegate).GetField("_target", BindingFlags.Instance | BindingFlags.NonPublic);
+            TargetProperty = typeof(EventHandler).GetProperty("Target");
+            TargetField = typeof(Delegate).GetField("_target", BindingFlags.Instance | BindingFlags.NonPublic);
             MethodCache = Hashtable.Synchronized(new Hashtable());
             AsyncMethodCache = Hashtable.Synchronized(new Hashtable());
             TargetCache = Hashtable.Synchronized(new Hashtable());
@@ -166,11 +166,11 @@ namespace TorveLin
                 if (Environment.OSVersion.Platform != PlatformID.WinCE)
                 {
                     //MS says not to use the _target member, so...
-                    result = DeployToMyComputerTargetProperty.GetValue(method, null);
+                    result = TargetProperty.GetValue(method, null);
                 }
                 else
                 {
-                    result = DelegateTargetProperty.GetValue(method);
+                    result = TargetField.GetValue(method);
                 }
 
                 if (TargetCache.Count > pReflectionCacheSize)

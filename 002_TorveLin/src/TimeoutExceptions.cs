@@ -23,7 +23,7 @@ namespace TorveLin
 
     public sealed class TimeoutExceptionEventArgs : EventArgs
     {
-        private TimeoutException sSentenceException;
+        private TimeoutException pTimeoutException;
         /// <summary>
         /// Empty carries a null exception.
         /// </summary>
@@ -31,12 +31,12 @@ namespace TorveLin
 
         public TimeoutExceptionEventArgs(TimeoutException exception)
         {
-            sSentenceException = exception;
+            pTimeoutException = exception;
         }
 
         public TimeoutException TimeoutException
         {
-            get { return sSentenceException; }
+            get { return pTimeoutException; }
         }
     }
 }

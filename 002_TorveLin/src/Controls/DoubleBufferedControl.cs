@@ -337,8 +337,6 @@ namespace TorveLin.Controls
 		/// <summary>Waits for a thread to inform the main UI thread to paint off the off-screen bitmap.</summary>
 		private bool InvokePaintOffScreenInternal()
 		{
-			bool flag;
-
 			try
 			{
 				if(!pIsInitialized) return false;
@@ -353,10 +351,7 @@ namespace TorveLin.Controls
 					|| (pOffScreenBitmapSize.Height != offScreenBitmapSize.Height)))
 					|| (pIsTransparent)) NeedNewBitmaps = true;
 
-				object objLockHandle;
-
-				System.Threading.Monitor.Enter(objLockHandle = OffScreenSyncRoot);
-				try
+				lock(OffScreenSyncRoot)
 				{
 					if(NeedNewBitmaps)
 					{
@@ -380,9 +375,7 @@ namespace TorveLin.Controls
 					if(e.Canceled) return false;
 					OnPaintOffScreenAdornments(e);
 
-					object objLockHandle1;
-					System.Threading.Monitor.Enter(objLockHandle1 = OnScreenSyncRoot);
-					try
+					lock(OnScreenSyncRoot)
 					{
 						if(NeedNewBitmaps)
 						{
@@ -397,27 +390,13 @@ namespace TorveLin.Controls
 						{
 							onScreenGraphics.Clear(pBackgroundColor);
 
-							object objLockHandle2;
-							System.Threading.Monitor.Enter(objLockHandle2 = OffScreenSyncRoot);
-							try
+							lock(OffScreenSyncRoot)
 							{
 								onScreenGraphics.DrawImage(pOffScreenBitmap,
 									OffScreenBitmapOffset.X, OffScreenBitmapOffset.Y);
 							}
-							finally
-							{
-								System.Threading.Monitor.Exit(objLockHandle2);
-							}
 						}
 					}
-					finally
-					{
-						System.Threading.Monitor.Exit(objLockHandle1);
-					}
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(objLockHandle);
 				}
 
 				InvokeRefresh();
@@ -426,14 +405,13 @@ namespace TorveLin.Controls
 			}
 			catch(ObjectDisposedException)
 			{
-				flag = false;
 			}
 			catch(Exception e)
 			{
-				OnPaintException(e); flag = false;
+				OnPaintException(e);
 			}
 
-			return flag;
+			return false;
 		}
 		/// <summary>
 		///		Property that returns a flag specifying if exception text is allowed to be displayed
@@ -453,9 +431,7 @@ namespace TorveLin.Controls
 
 				if(pIsExceptionTextAllowed)
 				{
-					object objLockHandle;
-					System.Threading.Monitor.Enter(objLockHandle = OffScreenSyncRoot);
-					try
+					lock(OffScreenSyncRoot)
 					{
 						if(OffScreenGraphics != null) OffScreenGraphics.Dispose();
 						pOffScreenBitmap.Dispose();
@@ -477,9 +453,7 @@ namespace TorveLin.Controls
 						}
 						solidBrush.Dispose();
 
-						object objLockHandle1;
-						System.Threading.Monitor.Enter(objLockHandle1 = OnScreenSyncRoot);
-						try
+						lock(OnScreenSyncRoot)
 						{
 							pOnScreenBitmap.Dispose();
 							pOnScreenBitmap = new Bitmap(OffScreenBitmapSize.Width, OffScreenBitmapSize.Height);
@@ -489,14 +463,6 @@ namespace TorveLin.Controls
 								onScreenGraphics.DrawImage(pOffScreenBitmap, 0, 0);
 							}
 						}
-						finally
-						{
-							System.Threading.Monitor.Exit(objLockHandle1);
-						}
-					}
-					finally
-					{
-						System.Threading.Monitor.Exit(objLockHandle);
 					}
 				}
 				InvokeRefresh();
@@ -850,9 +816,7 @@ namespace TorveLin.Controls
 		{
 			try
 			{
-				object objLockHandle;
-				System.Threading.Monitor.Enter(objLockHandle = OnScreenSyncRoot);
-				try
+				lock(OnScreenSyncRoot)
 				{
 					if(pIsUpperLeftCornerAdjusted)
 					{
@@ -861,10 +825,6 @@ namespace TorveLin.Controls
 							new Rectangle(0, 0, ControlWidth, ControlHeight), GraphicsUnit.Pixel);
 					}
 					else e.Graphics.DrawImage(pOnScreenBitmap, 0, 0);
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(objLockHandle);
 				}
 			}
 			catch(ArgumentException){}
