@@ -50,14 +50,14 @@ namespace TorveLin.IO
             // Each channel buffers its reads in its own memory stream, which the reading thread
             // fills, while its writes go straight to the shared base stream. A channel only
             // receives data read after it has been registered.
-            DualChannelStream tempChannel1 = new DualChannelStream(new MemoryStream(this.pBufferSize), this.pBaseStream);
+            DualChannelStream channel = new DualChannelStream(new MemoryStream(this.pBufferSize), this.pBaseStream);
             // The reading thread enumerates this list under the same lock, so a channel is never
             // added while data is being copied.
             lock (this.pSubscribers.SyncRoot)
             {
-                this.pSubscribers.Add(tempChannel1);
+                this.pSubscribers.Add(channel);
             }
-            return tempChannel1;
+            return channel;
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace TorveLin.IO
             {
                 try
                 {
-                    //'Apply a changed thread priority on Windows CE.
+                    // Apply a changed thread priority on Windows CE.
                     if ((this.ReadingThread.Priority != this.pThreadPriority))
                     {
                         if ((Environment.OSVersion.Platform == PlatformID.WinCE))
@@ -354,13 +354,12 @@ namespace TorveLin.IO
                         }
                     }
                     long currentPosition;
-                    long tempLength = (this.pBaseStream is System.Net.Sockets.NetworkStream) ? 0 : this.pBaseStream.Length;
+                    long length = (this.pBaseStream is System.Net.Sockets.NetworkStream) ? 0 : this.pBaseStream.Length;
                     // This reads the larger of the reported length and BufferSize in one call, so
                     // data already waiting in the base stream is taken at once.
-                    long tempBufferSize = ((tempLength > this.pBufferSize) ? tempLength : this.pBufferSize);
-                    byte[] b = new byte[(int)tempBufferSize];
-                    int bytesRead = -1;
-                    bytesRead = this.pBaseStream.Read(b, 0, (int)tempBufferSize);
+                    long bufferSize = ((length > this.pBufferSize) ? length : this.pBufferSize);
+                    byte[] b = new byte[(int)bufferSize];
+                    int bytesRead = this.pBaseStream.Read(b, 0, (int)bufferSize);
                     // When nothing was read, the loop waits 100 ms instead of spinning on an idle
                     // source.
                     if ((bytesRead <= 0))
@@ -485,14 +484,12 @@ namespace TorveLin.IO
         /// <returns>Returns the number of bytes actually read.</returns>
         public override int Read(byte[] buffer, int offset, int count)
         {
-            int tempRead;
             // Reads hold the same lock that SharedReadStream takes while appending, so a read
             // never overlaps an append.
             lock (this._ReadSyncRoot)
             {
-                tempRead = this._ReadStream.Read(buffer, offset, count);
+                return this._ReadStream.Read(buffer, offset, count);
             }
-            return tempRead;
         }
 
         /// <summary>
@@ -501,12 +498,10 @@ namespace TorveLin.IO
         /// <returns>Returns a byte read from the underlying stream.</returns>
         public override int ReadByte()
         {
-            int tempRead;
             lock (this._ReadSyncRoot)
             {
-                tempRead = this._ReadStream.ReadByte();
+                return this._ReadStream.ReadByte();
             }
-            return tempRead;
         }
 
         /// <summary>
@@ -632,22 +627,20 @@ namespace TorveLin.IO
         {
             get
             {
-                long tempLength;
                 lock (this._ReadSyncRoot)
                 {
                     // NetworkStream does not support Length, so for it Length only tells whether
                     // any data is waiting: 1 if so, 0 otherwise.
                     if (this._ReadStream is System.Net.Sockets.NetworkStream)
                     {
-                        System.Net.Sockets.NetworkStream tempStream = ((System.Net.Sockets.NetworkStream)this._ReadStream);
-                        tempLength = ((tempStream.DataAvailable == true) ? 1 : 0);
+                        System.Net.Sockets.NetworkStream networkStream = ((System.Net.Sockets.NetworkStream)this._ReadStream);
+                        return ((networkStream.DataAvailable == true) ? 1 : 0);
                     }
                     else
                     {
-                        tempLength = this._ReadStream.Length;
+                        return this._ReadStream.Length;
                     }
                 }
-                return tempLength;
             }
         }
 
@@ -658,12 +651,10 @@ namespace TorveLin.IO
         {
             get
             {
-                long tempPosition;
                 lock (this._ReadSyncRoot)
                 {
-                    tempPosition = this._ReadStream.Position;
+                    return this._ReadStream.Position;
                 }
-                return tempPosition;
             }
             set
             {
@@ -682,12 +673,10 @@ namespace TorveLin.IO
         /// <returns>Returns the new position.</returns>
         public override long Seek(long offset, SeekOrigin origin)
         {
-            long tempPosition;
             lock (this._ReadSyncRoot)
             {
-                tempPosition = this._ReadStream.Seek(offset, origin);
+                return this._ReadStream.Seek(offset, origin);
             }
-            return tempPosition;
         }
 
         /// <summary>

@@ -40,19 +40,19 @@ namespace TorveLin.Gps.Nmea
                 // DateTime.MinValue.
                 if (((this.WordCount > 2) && ((this.Words[1].Length > 0) && (this.Words[2].Length > 0))))
                 {
-                    int num1 = Convert.ToInt32(this.Words[2].Substring(0, 2), NmeaSentence.NmeaCultureInfo);
-                    int num2 = Convert.ToInt32(this.Words[2].Substring(2, 2), NmeaSentence.NmeaCultureInfo);
+                    int month = Convert.ToInt32(this.Words[2].Substring(0, 2), NmeaSentence.NmeaCultureInfo);
+                    int day = Convert.ToInt32(this.Words[2].Substring(2, 2), NmeaSentence.NmeaCultureInfo);
                     // Two-digit years map to 2000 through 2099.
-                    int num3 = (Convert.ToInt32(this.Words[2].Substring(4, 2), NmeaSentence.NmeaCultureInfo) + 0x7d0);
-                    int num4 = Convert.ToInt32(this.Words[1].Substring(0, 2), NmeaSentence.NmeaCultureInfo);
-                    int num5 = Convert.ToInt32(this.Words[1].Substring(2, 2), NmeaSentence.NmeaCultureInfo);
+                    int year = (Convert.ToInt32(this.Words[2].Substring(4, 2), NmeaSentence.NmeaCultureInfo) + 2000);
+                    int hour = Convert.ToInt32(this.Words[1].Substring(0, 2), NmeaSentence.NmeaCultureInfo);
+                    int minute = Convert.ToInt32(this.Words[1].Substring(2, 2), NmeaSentence.NmeaCultureInfo);
                     // Seconds keep their fraction. For a time word of 123456.789, the hour is 12
                     // and the minute is 34, and 56.789 splits into 56 seconds and 789 milliseconds
                     // after rounding.
-                    float num6 = float.Parse(this.Words[1].Substring(4), NmeaSentence.NmeaCultureInfo);
-                    int num7 = (NmeaSentence.Truncate(num6) % 60);
-                    int num8 = Convert.ToInt32(((num6 - num7) * 1000d));
-                    this.pUtcDateTime = new DateTime(num3, num1, num2, num4, num5, num7, num8, DateTimeKind.Utc);
+                    float flSeconds = float.Parse(this.Words[1].Substring(4), NmeaSentence.NmeaCultureInfo);
+                    int seconds = (NmeaSentence.Truncate(flSeconds) % 60);
+                    int milliseconds = Convert.ToInt32(((flSeconds - seconds) * 1000d));
+                    this.pUtcDateTime = new DateTime(year, month, day, hour, minute, seconds, milliseconds, DateTimeKind.Utc);
                 }
                 else
                 {
@@ -155,63 +155,63 @@ namespace TorveLin.Gps.Nmea
             this.pFixedSatelliteCount = fixedSatelliteCount;
             this.pMeanDilutionOfPrecision = meanDilutionOfPrecision;
             this.pAltitudeAboveEllipsoid = altitudeAboveEllipsoid;
-            System.Text.StringBuilder builder1 = new System.Text.StringBuilder();
-            builder1.Append("$GPGGK,");
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            builder.Append("$GPGGK,");
             // The time of day is written as hhmmss.sss with zero padding, then the date as mmddyy.
-            builder1.Append(this.UtcDateTime.Hour.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
-            builder1.Append(this.UtcDateTime.Minute.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
-            builder1.Append(this.UtcDateTime.Second.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
-            builder1.Append(".");
-            builder1.Append(this.UtcDateTime.Millisecond.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(3, '0'));
-            builder1.Append(",");
-            builder1.Append(this.UtcDateTime.ToString("MMddyy", NmeaSentence.NmeaCultureInfo));
-            builder1.Append(",");
+            builder.Append(this.UtcDateTime.Hour.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
+            builder.Append(this.UtcDateTime.Minute.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
+            builder.Append(this.UtcDateTime.Second.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(2, '0'));
+            builder.Append(".");
+            builder.Append(this.UtcDateTime.Millisecond.ToString(NmeaSentence.NmeaCultureInfo).PadLeft(3, '0'));
+            builder.Append(",");
+            builder.Append(this.UtcDateTime.ToString("MMddyy", NmeaSentence.NmeaCultureInfo));
+            builder.Append(",");
             // This writes degrees, then minutes with MaximumPrecisionDigits decimals (four by
             // default). The sign is stripped because the hemisphere goes in the next word.
-            builder1.Append(this.Position.Latitude.ToString(("hhmm." + "".PadLeft(GpggkSentence.MaximumPrecisionDigits, 'm')), NmeaSentence.NmeaCultureInfo).Replace("-", ""));
-            builder1.Append(",");
-            builder1.Append(this.Position.Latitude.ToString("i"));
-            builder1.Append(",");
-            builder1.Append(this.Position.Longitude.ToString(("hhhmm." + "".PadLeft(GpggkSentence.MaximumPrecisionDigits, 'm')), NmeaSentence.NmeaCultureInfo).Replace("-", ""));
-            builder1.Append(",");
-            builder1.Append(this.Position.Longitude.ToString("i"));
-            builder1.Append(",");
+            builder.Append(this.Position.Latitude.ToString(("hhmm." + "".PadLeft(GpggkSentence.MaximumPrecisionDigits, 'm')), NmeaSentence.NmeaCultureInfo).Replace("-", ""));
+            builder.Append(",");
+            builder.Append(this.Position.Latitude.ToString("i"));
+            builder.Append(",");
+            builder.Append(this.Position.Longitude.ToString(("hhhmm." + "".PadLeft(GpggkSentence.MaximumPrecisionDigits, 'm')), NmeaSentence.NmeaCultureInfo).Replace("-", ""));
+            builder.Append(",");
+            builder.Append(this.Position.Longitude.ToString("i"));
+            builder.Append(",");
             // A fix quality other than these four leaves the field empty.
             switch (this.FixQuality)
             {
                 case FixQuality.NoFix:
                     {
-                        builder1.Append("0");
+                        builder.Append("0");
                         break;
                     }
                 case FixQuality.NavigationFixNoRealtimePosition:
                     {
-                        builder1.Append("1");
+                        builder.Append("1");
                         break;
                     }
                 case FixQuality.RealTimePositionAmbiguitiesNotFixed:
                     {
-                        builder1.Append("2");
+                        builder.Append("2");
                         break;
                     }
                 case FixQuality.RealTimePositionAmbiguitiesFixed:
                     {
-                        builder1.Append("3");
+                        builder.Append("3");
                         break;
                     }
             }
-            builder1.Append(",");
-            builder1.Append(this.FixedSatelliteCount);
-            builder1.Append(",");
+            builder.Append(",");
+            builder.Append(this.FixedSatelliteCount);
+            builder.Append(",");
             // This is written with at most one decimal, so 2.46 becomes 2.5.
-            builder1.Append(this.MeanDilutionOfPrecision.Value.ToString("#.#", NmeaSentence.NmeaCultureInfo));
-            builder1.Append(",");
-            builder1.Append("EHT");
+            builder.Append(this.MeanDilutionOfPrecision.Value.ToString("#.#", NmeaSentence.NmeaCultureInfo));
+            builder.Append(",");
+            builder.Append("EHT");
             // Altitude is always written in meters, whatever unit it was given in, and is followed
             // by the unit word M.
-            builder1.Append(this.AltitudeAboveEllipsoid.ToMeters().ToString("v.v", NmeaSentence.NmeaCultureInfo));
-            builder1.Append(",M");
-            this.SetSentence(builder1.ToString());
+            builder.Append(this.AltitudeAboveEllipsoid.ToMeters().ToString("v.v", NmeaSentence.NmeaCultureInfo));
+            builder.Append(",M");
+            this.SetSentence(builder.ToString());
             this.SetChecksum();
         }
 
