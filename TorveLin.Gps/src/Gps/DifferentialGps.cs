@@ -83,8 +83,8 @@ namespace TorveLin.Gps
                 if(!IsActive)
                     return TimeSpan.Zero;
 
-                DateTime utc = DateTime.Now;
-                return utc.ToUniversalTime().Subtract(pLastUpdateUtc);
+                DateTime now = DateTime.Now;
+                return now.ToUniversalTime().Subtract(pLastUpdateUtc);
             }
         }
         

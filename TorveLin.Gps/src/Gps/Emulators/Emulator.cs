@@ -185,7 +185,7 @@ namespace TorveLin.Gps.Emulators
                         if (EmulationThread.Priority != pThreadPriority) EmulationThread.Priority = pThreadPriority;
 
                         // Get the current UTC DateTime
-                        var Millis = DateTime.UtcNow - pUtcDateTime;
+                        var elapsed = DateTime.UtcNow - pUtcDateTime;
                         pUtcDateTime = DateTime.UtcNow;
 
                         // Get the upcoming bearing to the next route point
@@ -215,7 +215,7 @@ namespace TorveLin.Gps.Emulators
                         }
 
                         // Now translate the device by the current speed
-                        pPosition = pPosition.TranslateTo(pBearing, this.Speed.ToDistance(Millis));
+                        pPosition = pPosition.TranslateTo(pBearing, this.Speed.ToDistance(elapsed));
 
                         // Detect whether or not we have reached our target; if so, then raise the event and keep going
                         if (pPosition.Equals(pRoute[RouteIndex], 3.0))
@@ -636,7 +636,7 @@ namespace TorveLin.Gps.Emulators
             lock (pOutgoingStream.SyncRoot)
             {
                 if (pOutgoingStream.Count == 0) { return -1; }
-                result = (int)(byte)pOutgoingStream.Dequeue();
+                result = (byte)pOutgoingStream.Dequeue();
             }
             return result;
         }
