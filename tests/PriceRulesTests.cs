@@ -20,7 +20,7 @@ namespace TorveLin.Tests
             return new TRuleStructure { Name = name, Priority = priority, Active = true, Script = script };
         }
 
-        /// <summary>The document of the issue: good 5, 2 x 10 and good 7, 1 x 20.</summary>
+        /// <summary>The sample document: good 5, 2 x 10 and good 7, 1 x 20.</summary>
         private static PRInterpretator Run(double documentSum, params TRuleStructure[] rules)
         {
             PriceRuleParameter parameter = new PriceRuleParameter();

@@ -204,21 +204,21 @@ namespace PriceRules.Telbebex.Operations.PriceRules
 		{
 			string temp;
 			int I;
-			string TempM = string.Empty;
+			string number = string.Empty;
 			if (Pos <= Strings.Len (expr)) {
 				for (I = Pos; I <= Strings.Len (expr); I++) {
 					temp = Strings.Mid (expr, I, 1);
-					if ((Strings.Asc (temp) >= 48 & Strings.Asc (temp) <= 58) | (temp == " ") | (temp == ".") | (((temp == "-") | (temp == "+")) & Strings.Trim (TempM) == string.Empty)) {
-						TempM = TempM + temp;
+					if ((Strings.Asc (temp) >= 48 & Strings.Asc (temp) <= 58) | (temp == " ") | (temp == ".") | (((temp == "-") | (temp == "+")) & Strings.Trim (number) == string.Empty)) {
+						number = number + temp;
 					} else {
 						if (Strings.LCase (temp) == "e") {
-							TempM = TempM + "E" + GetNumFrom (I + 1, expr);
+							number = number + "E" + GetNumFrom (I + 1, expr);
 							I = Strings.Len (expr);
 						}
 						I = Strings.Len (expr);
 					}
 				}
-				return TempM;
+				return number;
 			} else {
 				return string.Empty;
 			}
